@@ -1,0 +1,8 @@
+/// <summary>
+/// Default is Kg; reordering members changes stored numeric values.
+/// </summary>
+public enum WeightUnit
+{
+	Kg,
+	Gr
+}

@@ -1,0 +1,339 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Selvaren.Model;
+using Selvaren.Net;
+
+namespace App.Logging
+{
+	internal class FileLogger : IDisposable
+	{
+		public string LogSource
+		{
+			get { return this.logSource; }
+			set { this.logSource = value; }
+		}
+
+		private static string GeneralLogPath
+		{
+			get
+			{
+				// The path is built once and then cached; string.Empty marks it as not yet built.
+				if (FileLogger.generalLogPath == string.Empty)
+				{
+					FileLogger.generalLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(536164752 ^ 536164626));
+				}
+				return FileLogger.generalLogPath;
+			}
+		}
+
+		private static string HeaderLogPath
+		{
+			get
+			{
+				if (FileLogger.headerLogPath == string.Empty)
+				{
+					FileLogger.headerLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(1907336696 - 644578514 ^ 1262758278));
+				}
+				return FileLogger.headerLogPath;
+			}
+		}
+
+		private static string DetailLogPath
+		{
+			get
+			{
+				if (FileLogger.detailLogPath == string.Empty)
+				{
+					FileLogger.detailLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(1817583934 ^ 1817584122));
+				}
+				return FileLogger.detailLogPath;
+			}
+		}
+
+		/// <summary>
+		/// The writers are static and shared by every instance, so closing one logger closes them
+		/// for all; each writer reopens lazily on its next use.
+		/// </summary>
+		internal static void CloseAll()
+		{
+			if (FileLogger.detailWriter != null)
+			{
+				FileLogger.detailWriter.Close();
+				FileLogger.detailWriter = null;
+			}
+			if (FileLogger.headerWriter != null)
+			{
+				FileLogger.headerWriter.Close();
+				FileLogger.headerWriter = null;
+			}
+			if (FileLogger.generalWriter != null)
+			{
+				FileLogger.generalWriter.Close();
+				FileLogger.generalWriter = null;
+			}
+		}
+
+		internal void FlushGeneralLog()
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				// With nothing queued the writer is never opened, and so Flush is only reached
+				// after an open.
+				if (this.generalEntries.Count != 0)
+				{
+					foreach (string value in this.generalEntries)
+					{
+						if (FileLogger.generalWriter == null)
+						{
+							FileLogger.generalWriter = File.AppendText(FileLogger.GeneralLogPath);
+						}
+						FileLogger.generalWriter.WriteLine(value);
+					}
+					this.generalEntries.Clear();
+					FileLogger.generalWriter.Flush();
+				}
+			}
+		}
+
+		internal void FlushReceiptLog()
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				if (this.headerEntries.Count != 0)
+				{
+					foreach (string text in this.headerEntries)
+					{
+						if (FileLogger.headerWriter == null)
+						{
+							// Checks for the file before AppendText creates it, so the column
+							// header line is written only into a brand-new file.
+							bool flag = File.Exists(FileLogger.HeaderLogPath);
+							FileLogger.headerWriter = File.AppendText(FileLogger.HeaderLogPath);
+							if (!flag)
+							{
+								FileLogger.headerWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(-1905104457 ^ -1905104545), new object[]
+								{
+									StringLookup.mioj0Us5A8(~883889703 ^ -883889974),
+									StringLookup.mioj0Us5A8(-316534457 ^ -316534691),
+									StringLookup.mioj0Us5A8(1222185827 ^ 1222185557),
+									StringLookup.mioj0Us5A8(805363558 ^ 805363242),
+									StringLookup.mioj0Us5A8(-1989633328 ^ -1989633100)
+								}));
+							}
+						}
+						FileLogger.headerWriter.WriteLine(text);
+					}
+					this.headerEntries.Clear();
+					FileLogger.headerWriter.Flush();
+				}
+			}
+		}
+
+		internal void FlushDetailLog()
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				if (this.detailEntries.Count == 0)
+				{
+					return;
+				}
+				foreach (string text in this.detailEntries)
+				{
+					if (FileLogger.detailWriter == null)
+					{
+						// Same rule as the header log: the column header is written only when the
+						// file did not exist.
+						bool flag = File.Exists(FileLogger.DetailLogPath);
+						FileLogger.detailWriter = File.AppendText(FileLogger.DetailLogPath);
+						if (!flag)
+						{
+							FileLogger.detailWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(489357694 ^ 489357560), new object[]
+							{
+								StringLookup.mioj0Us5A8(600582640 >> 3 ^ 75072556),
+								StringLookup.mioj0Us5A8(-1989633328 ^ -1989633078),
+								StringLookup.mioj0Us5A8(-1080372021 ^ -1080371715),
+								StringLookup.mioj0Us5A8(~-444760785 ^ 444760988),
+								StringLookup.mioj0Us5A8(907756919 ^ 907756711),
+								StringLookup.mioj0Us5A8(1302446886 << 4 ^ -635686008),
+								StringLookup.mioj0Us5A8(1388744196 ^ 1388744688),
+								StringLookup.mioj0Us5A8(unchecked(-853200062 - -312970173) ^ -540230423),
+								StringLookup.mioj0Us5A8(-1398436011 ^ -1398436495)
+							}));
+						}
+					}
+					FileLogger.detailWriter.WriteLine(text);
+				}
+				this.detailEntries.Clear();
+				FileLogger.detailWriter.Flush();
+			}
+		}
+
+		private string BuildLogPath(string o)
+		{
+			// Combines a fixed prefix, the given name and a fixed suffix inside the Personal
+			// folder.
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(-2012312729 ^ -2012313255) + o + StringLookup.mioj0Us5A8(643855518 >> 1 ^ 321927187));
+		}
+
+		internal void WriteEntry(string o, int q)
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				// Write failures are swallowed, so a locked or missing log file never stops the
+				// caller.
+				try
+				{
+					if (FileLogger.generalWriter == null)
+					{
+						FileLogger.generalWriter = File.AppendText(FileLogger.GeneralLogPath);
+					}
+					// Written and flushed at once, unlike the Queue methods, which wait for a
+					// Flush call.
+					FileLogger.generalWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(1302446886 << 4 ^ -635686904), o, DateTime.Now.ToString(), q));
+					FileLogger.generalWriter.Flush();
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		/// <summary>
+		/// Entries are stamped when queued, not when flushed; the queue is per instance while the
+		/// writer is shared.
+		/// </summary>
+		internal void QueueGeneralEntry(string o, string q)
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				this.generalEntries.Add(string.Format(StringLookup.mioj0Us5A8(1829430260 ^ 1829429660), o, DateTime.Now.ToString(), q));
+			}
+		}
+
+		internal void QueueReceiptHeader(netReceiptHeader o)
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				this.headerEntries.Add(string.Format(StringLookup.mioj0Us5A8(-230158563 ^ -230158347), new object[]
+				{
+					this.LogSource,
+					DateTime.Now.ToString(),
+					o.Serial_no,
+					o.Receipt_no,
+					o.Receipt_time.ToString()
+				}));
+			}
+		}
+
+		internal void QueueReceiptDetails(List<netReceiptDetail> o)
+		{
+			if (!Workstation.EnableLog)
+			{
+				return;
+			}
+			object syncObject = FileLogger.syncRoot;
+			lock (syncObject)
+			{
+				foreach (netReceiptDetail netReceiptDetail in o)
+				{
+					// For unit 87 the quantity is logged divided by 1000, so 1500 is written as
+					// 1.5; every other unit logs the raw value.
+					if (netReceiptDetail.Unit == 87)
+					{
+						this.detailEntries.Add(string.Format(StringLookup.mioj0Us5A8(977407728 ^ 415283249 ^ 578991171), new object[]
+						{
+							this.LogSource,
+							DateTime.Now.ToString(),
+							netReceiptDetail.Serial_no,
+							netReceiptDetail.Receipt_no,
+							netReceiptDetail.Product_id,
+							netReceiptDetail.Name,
+							(float)netReceiptDetail.Weight_quantity / 1000f,
+							netReceiptDetail.Price,
+							netReceiptDetail.Total_price,
+							StringLookup.mioj0Us5A8(unchecked(1907336696 - 644578514) ^ 1262758908)
+						}));
+					}
+					else
+					{
+						this.detailEntries.Add(string.Format(StringLookup.mioj0Us5A8(-175015031 << 4 ^ 1494727280), new object[]
+						{
+							this.LogSource,
+							DateTime.Now.ToString(),
+							netReceiptDetail.Serial_no,
+							netReceiptDetail.Receipt_no,
+							netReceiptDetail.Product_id,
+							netReceiptDetail.Name,
+							netReceiptDetail.Weight_quantity,
+							netReceiptDetail.Price,
+							netReceiptDetail.Total_price,
+							StringLookup.mioj0Us5A8(1417541521 >> 4 ^ 88595531)
+						}));
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Closes the shared static writers, which affects every FileLogger instance, not just this
+		/// one.
+		/// </summary>
+		public void Dispose()
+		{
+			FileLogger.CloseAll();
+		}
+
+		private string logSource;
+
+		private List<string> headerEntries = new List<string>();
+
+		private List<string> detailEntries = new List<string>();
+
+		private List<string> generalEntries = new List<string>();
+
+		private static string generalLogPath = string.Empty;
+
+		private static string headerLogPath = string.Empty;
+
+		private static string detailLogPath = string.Empty;
+
+		private static object syncRoot = new object();
+
+		private static StreamWriter generalWriter = null;
+
+		private static StreamWriter headerWriter = null;
+
+		private static StreamWriter detailWriter = null;
+	}
+}

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using App.PosDevice;
+using Selvaren.Model;
+
+namespace Selvaren.Net
+{
+	public class PLUWriter
+	{
+		public static string LastError
+		{
+			get
+			{
+				return PLUWriter.lastError;
+			}
+			set
+			{
+				PLUWriter.lastError = value;
+			}
+		}
+
+		public static CommandResult WriteBinary(List<netPLU> pluList)
+		{
+			int num = 0;
+			try
+			{
+				SaveFileDialog saveFileDialog = new SaveFileDialog();
+				saveFileDialog.FileName = StringLookup.mioj0Us5A8(63218387 ^ 63218387);
+				saveFileDialog.Filter = StringLookup.mioj0Us5A8(1109343074 ^ 1109343088);
+				// The file is created only after the user confirms; cancelling returns
+				// CanceledByUser.
+				if (saveFileDialog.ShowDialog() != DialogResult.OK)
+				{
+					return CommandResult.CanceledByUser;
+				}
+				FileStream fileStream = new FileStream(saveFileDialog.FileName, FileMode.Create);
+				BinaryWriter binaryWriter = new BinaryWriter(fileStream);
+				List<byte> buffer = new List<byte>();
+				List<netPLU> list = new List<netPLU>();
+				// The null and empty checks run after the file is created, so these returns leave
+				// an empty file with its stream open.
+				if (pluList == null)
+				{
+					return CommandResult.NullObject;
+				}
+				if (pluList.Count == 0)
+				{
+					return CommandResult.PLUListEmpty;
+				}
+				foreach (var plu in pluList)
+				{
+					// Gaps in memory numbering get blank entries. Entries are assumed sorted by
+					// memory; a PLU at memory 4 after memory 1 adds blanks numbered 1 and 2.
+					if (plu.memory > num + 1)
+					{
+						for (int j = num; j < plu.memory - 1; j++)
+						{
+							list.Add(netPLU.BlankPLU(j));
+						}
+					}
+					// Every exported PLU has its attribute overwritten with 78.
+					plu.attrib = 78;
+					list.Add(plu);
+					num = plu.memory;
+				}
+				// Pads with blank entries up to index 35.
+				for (int j = num; j < 35; j++)
+				{
+					list.Add(netPLU.BlankPLU(j));
+				}
+				int i = 0;
+				while (i < list.Count)
+				{
+					int k = 0;
+					byte[] array;
+					// Writes five serialized PLUs per record, filling past the list end with blank
+					// or empty entries as needed.
+					while (k < 5)
+					{
+						if (i < list.Count)
+						{
+							array = ProtocolCodec.SerializePlu(list[i]);
+						}
+						else if (i > 34)
+						{
+							array = ProtocolCodec.SerializePlu(netPLU.EmptyPLU());
+						}
+						else
+						{
+							array = ProtocolCodec.SerializePlu(netPLU.BlankPLU(i + 1));
+						}
+						i++;
+						buffer.AddRange(array);
+						k++;
+					}
+					// Zero-pads the buffer up to the next 512-byte boundary after each group of
+					// five. If the buffer is already aligned this adds a full 512 zero bytes.
+					for (int j = buffer.Count % 512; j < 512; j++)
+					{
+						buffer.Add(0);
+					}
+				}
+				binaryWriter.Write(buffer.ToArray());
+				binaryWriter.Close();
+				fileStream.Close();
+				MessageBox.Show(string.Format(StringLookup.mioj0Us5A8(907756919 ^ 907756839), saveFileDialog.FileName));
+				return CommandResult.OK;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+				return CommandResult.Failed;
+			}
+		}
+
+		/// <summary>
+		/// Orders PLUs by ascending memory.
+		/// </summary>
+		private static int ComparePluByMemory(netPLU o, netPLU q)
+		{
+			if (o.memory == q.memory)
+			{
+				return 0;
+			}
+			if (o.memory >= q.memory)
+			{
+				return 1;
+			}
+			return -1;
+		}
+
+		private static string lastError;
+	}
+}

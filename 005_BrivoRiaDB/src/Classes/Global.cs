@@ -1,0 +1,24 @@
+namespace BrivoRia.DB.Classes
+{
+    public class Global
+    {
+        #region Connectionstrings
+        /// <summary>
+        /// Null until the ConnectionString setter is called; the getter returns whatever value was
+        /// last set.
+        /// </summary>
+        private static string ConnUS = null;
+        public static string ConnectionString
+        {
+            get
+            {
+                return ConnUS;
+            }
+            set
+            {
+                ConnUS = value;
+            }
+        }
+        #endregion
+    }
+}

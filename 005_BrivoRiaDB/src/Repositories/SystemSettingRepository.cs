@@ -1,0 +1,8 @@
+using BrivoRia.DB.EF;
+
+namespace BrivoRia.DB.Repositories
+{
+    public class SystemSettingRepository : RepositoryBase<SystemSetting>
+    {
+    }
+}
