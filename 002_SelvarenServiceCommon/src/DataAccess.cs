@@ -336,7 +336,7 @@ namespace Selvaren.Service.Common
                         detailCommand.Parameters["@price"].Value = detail.Price;
                         detailCommand.Parameters["@discount"].Value = detail.Discount;
                         detailCommand.Parameters["@total_discount"].Value = detail.Total_discount;
-                        detailCommand.Parameters["@plu_tax"].Value = detail.Plu_tax;
+                        detailCommand.Parameters["@plu_tax"].Value = detail.PluTax;
                         detailCommand.Parameters["@total_detail_tax"].Value = detail.Total_detail_tax;
                         detailCommand.Parameters["@weight_quantity"].Value = detail.Weight_quantity;
                         // The column is one character wide, so Unit is sent as a single char.

@@ -79,18 +79,19 @@ namespace Selvaren.Service.Common
 
         internal CommandResult Add(string ip, int port)
         {
-            // Stations are unique by IP only. The same IP on another port returns SameWorkstation.
+            // Stations are unique by IP only. The same IP on another port returns DuplicateIP.
             if (Find(ip) == null)
             {
                 Workstation ws = new Workstation();
                 ws.WorkstationStatusChanged += new Workstation.WorkstationStatusChangedDelegate(ws_WorkstationStatusChanged);
+                ws.InvoiceReceived += ws_InvoiceReceived;
                 // The station joins the list whatever Start returns; the result is only passed
                 // back.
                 CommandResult result = ws.Start(ip, port, false);
                 m_liWorkstationList.Add(ws);
                 return result;
             }
-            return CommandResult.SameWorkstation;
+            return CommandResult.DuplicateIP;
         }
 
         void ws_WorkstationStatusChanged(Workstation ws, WorkstationStatus status)

@@ -18,15 +18,15 @@ namespace BrivoRia.DB.EF {
       // Statuses are assumed empty whenever types are.
       if (!context.RequestTypes.Any()) {
         // Rows are referenced by these fixed Ids; each Title is the enum member name.
-        context.RequestTypes.AddRange(new RequestType() { Id = 1, Title = Data.RequestType.Plu.ToString() },
+        context.RequestTypes.AddRange(new[] { new RequestType() { Id = 1, Title = Data.RequestType.Plu.ToString() },
                                       new RequestType() { Id = 2, Title = Data.RequestType.PluAll.ToString() },
                                       new RequestType() { Id = 3, Title = Data.RequestType.Time.ToString() },
-                                      new RequestType() { Id = 4, Title = Data.RequestType.SystemSetting.ToString() });
+                                      new RequestType() { Id = 4, Title = Data.RequestType.SystemSetting.ToString() } });
 
-        context.RequestStatus.AddRange(new RequestStatus() { Id = 1, Title = StatusType.New.ToString() },
+        context.RequestStatus.AddRange(new[] { new RequestStatus() { Id = 1, Title = StatusType.New.ToString() },
                                        new RequestStatus() { Id = 2, Title = StatusType.Ready.ToString() },
                                        new RequestStatus() { Id = 3, Title = StatusType.Completed.ToString() },
-                                       new RequestStatus() { Id = 4, Title = StatusType.Error.ToString() });
+                                       new RequestStatus() { Id = 4, Title = StatusType.Error.ToString() } });
 
         // Saved before the drops, so if a drop throws, the rows stay and the guard skips the drops
         // on later runs.

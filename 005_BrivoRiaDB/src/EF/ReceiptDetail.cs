@@ -46,7 +46,7 @@ namespace BrivoRia.DB.EF
             // existing key.
             Item_no = (byte)(index + 1);
             Name = detail.Name;
-            Plu_tax = detail.Plu_tax;
+            Plu_tax = detail.PluTax;
             Price = detail.Price;
             Product_id = detail.Product_id;
             Total_detail_tax = detail.Total_detail_tax;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Selvaren.Net;
 using BrivoRia.DB.Classes;
+using Global = BrivoRia.DB.Classes.Global;
 using Selvaren.Service.Common;
 using Selvaren.Model;
 using System.Runtime.InteropServices;
@@ -27,7 +28,7 @@ namespace BrivoRia
         NotifyIcon sysTryIcon = new NotifyIcon();
         System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
         PersianCalendar pc = new PersianCalendar();
-        FileDropWatcher fileDropWatcher = new FileDropWatcher("");
+        FileDropWatcher fileDropWatcher = new FileDropWatcher(Path.Combine(Application.StartupPath, "Drop"));
         public Form1()
         {
             InitializeComponent();
@@ -82,8 +83,10 @@ namespace BrivoRia
             NetworkManager.ReadInvoice(true);
             lvWorkstations.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(lvWorkstations_ItemSelectionChanged);
             lvWorkstations.ItemChecked += lvWorkstations_ItemChecked;
-            _requestDispatcher.InvoiceReader(_workstationManager);
+            _requestDispatcher.InvoiceReader = _workstationManager;
             _requestDispatcher.Start(WorkstationController.Workstations);
+            fileDropWatcher.AddMessageHandler(LogMessageCenter);
+            fileDropWatcher.StartWatching();
 
             lbLog.MouseDown += new MouseEventHandler(lbLog_MouseDown);
             lbLog.SelectionMode = SelectionMode.One;
@@ -251,7 +254,7 @@ namespace BrivoRia
             {
                 // pfCode, errorMsg and cmd are shared across iterations, so a workstation that
                 // does not set them may log the previous workstation's values.
-                CommandResult result = ws.SendPing(ref pfCode, ref errorMsg, ref cmd);
+                CommandResult result = ws.SendPing(out pfCode, out errorMsg, out cmd);
                 if (result == CommandResult.OK)
                 {
                     Log(ws, string.Format("پاسخ پینگ از طرف ترازو {0} - کد {1} - عیب {2} - دستور {3}",
@@ -321,7 +324,7 @@ namespace BrivoRia
 
             foreach (Selvaren.Net.Workstation ws in workstations)
             {
-                CommandResult result = ws.GetWorkstationSoftwareVersion(ref softwareVersion, ref softwareVersionDay);
+                CommandResult result = ws.GetWorkstationSoftwareVersion(out softwareVersion, out softwareVersionDay);
                 if (result == CommandResult.OK)
                 {
                     Log(ws, string.Format("شماره ورژن نرم افزار ترازو {0} - تاریخ ورژن نرم افزار {1}",
@@ -381,7 +384,7 @@ namespace BrivoRia
 
         private void OnWorkstationsRefreshed()
         {
-            _requestDispatcher.Workstations(WorkstationController.Workstations);
+            _requestDispatcher.Workstations = WorkstationController.Workstations;
         }
 
         private void PluList_Click(object sender, EventArgs e)

@@ -5,6 +5,7 @@ using System.Data;
 using Selvaren.Model;
 using System.Windows.Forms;
 using BrivoRia.DB.Classes;
+using Global = BrivoRia.DB.Classes.Global;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;

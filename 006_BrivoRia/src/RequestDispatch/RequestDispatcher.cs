@@ -3,6 +3,7 @@ using Selvaren.Net;
 using Selvaren.Service.Common;
 using BrivoRia.DB.Data;
 using BrivoRia.DB.EF;
+using RequestType = BrivoRia.DB.Data.RequestType;
 using BrivoRia.DB.Repositories;
 using Invoicing;
 using RegistrySettings;
@@ -77,9 +78,9 @@ namespace RequestDispatch
                 var node = Workstations.SingleOrDefault(x => x.IPAddress.Equals(workstation.IPAddress));
                 // The node is found by IP address in the in-memory list given to Start, not in the
                 // database.
-                if (node.WorkstationStatus != WorkstationStatus.Connected)
+                if (node.WorkstationStatus != WorkstationStatus.Ready)
                 {
-                    result = CommandResult.NotConnected;
+                    result = CommandResult.WorkstationUnavailable;
                 }
                 else
                 {
@@ -87,14 +88,14 @@ namespace RequestDispatch
                     switch ((RequestType)reqObj.RequestTypeId)
                     {
                         // Set workstation serial number and time
-                        case RequestType.Configuration:
+                        case RequestType.Time:
                             {
                                 GLog.Log(node.IPAddress, StringTable.Get(1079360118 ^ 1079354012));
                                 result = node.SendDateTime(DateTime.Now);
                                 break;
                             }
                         // Transfer settings to workstation
-                        case RequestType.Setting:
+                        case RequestType.SystemSetting:
                             {
                                 // Take the required settings to send
                                 var setting = systemSettingRepository.GetAll(x => x.RequestId == request.RequestId).SingleOrDefault();
@@ -107,7 +108,7 @@ namespace RequestDispatch
                                 break;
                             }
                         // Transfer articles to workstation
-                        case RequestType.Plu:
+                        case RequestType.PluAll:
                             {
                                 // Take the required transfer items
                                 var products = pluRepository.GetAll(x => x.RequestId == request.RequestId);
@@ -146,7 +147,7 @@ namespace RequestDispatch
                                 result = node.SendPLUAll(listProduct, out int count);
                                 break;
                             }
-                        case RequestType.PluSingle:
+                        case RequestType.Plu:
                             {
                                 // Get the item to be transferred
                                 var plu = pluRepository.GetAll(x => x.RequestId == request.RequestId);
@@ -173,18 +174,18 @@ namespace RequestDispatch
 
                 GLog.Log(node.IPAddress, string.Format(StringTable.Get(1626577436 ^ 1626570784), result));
 
-                if (result == CommandResult.Error)
+                if (result == CommandResult.ExceptionError)
                 {
                     GLog.Log(node.IPAddress, StringTable.Get(~2090004405 ^ -2090005988) + node.LastError);
                 }
             }
 
-            // A request is marked Done only when the result equals 0, and Error for any other
+            // A request is marked Completed only when the result equals 0, and Error for any other
             // value except None. The early returns above exit before this point, so they skip both
             // the status write and the delay below, leaving the stored status as it was.
             if (result is 0)
             {
-                workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Done);
+                workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Completed);
             }
             else if (result != CommandResult.None)
             {

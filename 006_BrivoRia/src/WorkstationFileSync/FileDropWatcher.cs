@@ -171,7 +171,7 @@ namespace WorkstationFileSync
 					bool flag = false;
 					// Channels are matched to workstations by exact IPAddress string. Each line is
 					// trimmed, but no other normalisation is done.
-					Workstation workstation = WorkstationController.get_Workstations().Find((Workstation e) => e.IPAddress == text);
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
 					if (workstation == null)
 					{
 						this.ReportMessage(string.Format("{0} : پیدا نشد.", text));
@@ -181,7 +181,7 @@ namespace WorkstationFileSync
 						// Invoice reading is paused for the send and resumed afterwards only if it
 						// was running before. If the send throws, the outer catch skips the
 						// resume, and the remaining channels are not processed.
-						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoice)
+						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
 							flag = true;
 							workstation.StopReadingInvoice();
@@ -189,9 +189,9 @@ namespace WorkstationFileSync
 						// The out count is overwritten for each workstation, and only the last
 						// value remains.
 						CommandResult result = workstation.SendPLUAll(b.ToList<netPLU>(), out num);
-						if (result != CommandResult.Success)
+						if (result != CommandResult.OK)
 						{
-							if (result == CommandResult.Error)
+							if (result == CommandResult.ExceptionError)
 							{
 								this.ReportMessage(workstation.LastError);
 							}
@@ -224,14 +224,14 @@ namespace WorkstationFileSync
 				foreach (string text in a)
 				{
 					bool flag = false;
-					Workstation workstation = WorkstationController.get_Workstations().Find((Workstation e) => e.IPAddress == text);
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
 					if (workstation == null)
 					{
 						this.ReportMessage(string.Format("{0} : پیدا نشد.", text));
 					}
 					else
 					{
-						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoice)
+						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
 							flag = true;
 							workstation.StopReadingInvoice();
@@ -239,9 +239,9 @@ namespace WorkstationFileSync
 						foreach (netPLU netPLU in b)
 						{
 							CommandResult result = workstation.SendPLUSingle(netPLU);
-							if (result != CommandResult.Success)
+							if (result != CommandResult.OK)
 							{
-								if (result == CommandResult.Error)
+								if (result == CommandResult.ExceptionError)
 								{
 									this.ReportMessage(workstation.LastError);
 								}
@@ -276,10 +276,10 @@ namespace WorkstationFileSync
 				{
 					bool flag = false;
 					// Unknown IPs are skipped here without a message, unlike the PLU senders.
-					Workstation workstation = WorkstationController.get_Workstations().Find((Workstation e) => e.IPAddress == text);
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
 					if (workstation != null)
 					{
-						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoice)
+						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
 							flag = true;
 							workstation.StopReadingInvoice();

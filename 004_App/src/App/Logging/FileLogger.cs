@@ -52,6 +52,14 @@ namespace App.Logging
 		}
 
 		/// <summary>
+		/// Names the scale whose address each log line carries.
+		/// </summary>
+		internal void Initialize(string source)
+		{
+			this.LogSource = source;
+		}
+
+		/// <summary>
 		/// The writers are static and shared by every instance, so closing one logger closes them
 		/// for all; each writer reopens lazily on its next use.
 		/// </summary>

@@ -4,9 +4,20 @@ using System.Threading;
 
 namespace App.Sessions
 {
+	/// <summary>
+	/// Created: idle; CommandPending: a command is being filled or waits to be sent; Receiving:
+	/// sent, waiting for the answer.
+	/// </summary>
+	internal enum BufferState
+	{
+		Created,
+		CommandPending,
+		Receiving
+	}
+
 	internal class WorkstationSession
 	{
-		internal lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB State
+		internal BufferState State
 		{
 			get
 			{
@@ -17,41 +28,34 @@ namespace App.Sessions
 				if (this.state != value)
 				{
 					this.state = value;
-					if (this.state == lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.Sent)
+					if (this.state == BufferState.Receiving)
 					{
-						// Entering Sent restarts the timing, clears the previous result and the
+						// Entering Receiving restarts the timing, clears the previous result and the
 						// response signal, and empties the receive buffer, so a new request never
 						// sees data or a signal left from the last one. Re-assigning the same
 						// state does none of this.
 						this.sentTime = DateTime.Now;
 						this.lastResult = Selvaren.Net.CommandResult.None;
 						this.ResponseSignal.Reset();
-						this.ReceivedBytes.Clear();
+						this.ReceivedBytes().Clear();
 					}
 				}
 			}
 		}
 
-		internal List<byte> ReceivedBytes
+		internal List<byte> ReceivedBytes()
 		{
-			get
-			{
-				return this.receivedBytes;
-			}
-			set
-			{
-				this.receivedBytes = value;
-			}
+			return this.receivedBytes;
 		}
 
 		/// <summary>
-		/// Reads 0 whenever the state is anything other than Sent.
+		/// Reads 0 whenever the state is anything other than Receiving.
 		/// </summary>
 		internal int ElapsedSeconds
 		{
 			get
 			{
-				if (this.state == lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.Sent)
+				if (this.state == BufferState.Receiving)
 				{
 					// Only the Seconds component of the interval is returned, so it wraps to 0
 					// every minute: 75 seconds after sending this reads 15.
@@ -99,39 +103,39 @@ namespace App.Sessions
 
 		internal WorkstationSession()
 		{
-			this.ReceivedBytes = new List<byte>();
+			this.receivedBytes = new List<byte>();
 			this.ResponseSignal = new AutoResetEvent(false);
-			this.state = lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.FillsSend;
+			this.state = BufferState.CommandPending;
 			this.LastResult = Selvaren.Net.CommandResult.None;
 		}
 
 		internal void StartReceiving()
 		{
-			// Assigns the field directly, so the Sent side effects in the State setter do not run
+			// Assigns the field directly, so the Receiving side effects in the State setter do not run
 			// here.
-			this.state = lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.Created;
-			this.ReceivedBytes.Clear();
+			this.state = BufferState.Created;
+			this.ReceivedBytes().Clear();
 		}
 
 		internal void Reset2()
 		{
-			this.state = lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.FillsSend;
-			this.ReceivedBytes.Clear();
+			this.state = BufferState.CommandPending;
+			this.ReceivedBytes().Clear();
 		}
 
 		/// <summary>
-		/// True only in Created or FillsSend, the two states that StartReceiving and Reset2 leave
+		/// True only in Created or CommandPending, the two states that StartReceiving and Reset2 leave
 		/// behind.
 		/// </summary>
 		internal bool IsReady
 		{
 			get
 			{
-				return this.state == lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.Created || this.state == lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB.FillsSend;
+				return this.state == BufferState.Created || this.state == BufferState.CommandPending;
 			}
 		}
 
-		private lc5htoC3oIO1xRNPXY.DS532kn7eIRFTqUTtB state;
+		private BufferState state;
 
 		private DateTime sentTime;
 

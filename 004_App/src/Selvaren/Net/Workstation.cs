@@ -502,7 +502,7 @@ namespace Selvaren.Net
 
 		private void SetTimeout()
 		{
-			m_session.SetResult(CommandResult.Timeout);
+			m_session.LastResult = CommandResult.Timeout;
 			m_session.StartReceiving();
 		}
 
@@ -676,8 +676,8 @@ namespace Selvaren.Net
 							}
 						}
 					}
-					while (timer.ElapsedSeconds() <= waitTime);
-					m_session.SetResult(CommandResult.Timeout);
+					while (timer.ElapsedSeconds <= waitTime);
+					m_session.LastResult = CommandResult.Timeout;
 					return CommandResult.Timeout;
 				}
 			}
@@ -699,7 +699,7 @@ namespace Selvaren.Net
 				data = data.Substring(0, data.Length - 1 - 2);
 				m_receiptDetails.Clear();
 				string[] array = data.Split(new string[1] { "DS" }, StringSplitOptions.None);
-				if (!netReceiptHeader.Parse(ref m_receiptHeader, array[0], ref index))
+				if (!netReceiptHeader.Parse(ref m_receiptHeader, array[1], out index))
 				{
 					return false;
 				}
@@ -767,7 +767,7 @@ namespace Selvaren.Net
 			m_session.ReceivedBytes().Add((byte)'@');
 			m_session.ReceivedBytes().Add(command);
 			m_session.ReceivedBytes().AddRange(System.Text.Encoding.GetEncoding(1256).GetBytes(text));
-			m_session.SetState(BufferState.CommandPending);
+			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
 
@@ -779,7 +779,7 @@ namespace Selvaren.Net
 			m_session.ReceivedBytes().Add((byte)'#');
 			m_session.ReceivedBytes().Add((byte)'@');
 			m_session.ReceivedBytes().Add(command);
-			m_session.SetState(BufferState.CommandPending);
+			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
 
@@ -792,7 +792,7 @@ namespace Selvaren.Net
 			m_session.ReceivedBytes().Add((byte)'@');
 			m_session.ReceivedBytes().Add(command);
 			m_session.ReceivedBytes().AddRange(data);
-			m_session.SetState(BufferState.CommandPending);
+			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
 
@@ -807,7 +807,7 @@ namespace Selvaren.Net
 			packet.ReceivedBytes().AddRange(ProtocolCodec.EncodeIntAsText(packetNumber));
 			packet.ReceivedBytes().Add((byte)10);
 			packet.ReceivedBytes().AddRange(data);
-			m_session.SetState(BufferState.CommandPending);
+			m_session.State = BufferState.CommandPending;
 			return SendCommand(packet, true, out response);
 		}
 
@@ -891,7 +891,7 @@ namespace Selvaren.Net
 		}
 		private void ReadPendingData()
 		{
-			if (!ConnectWorkstation() || m_session.State() != BufferState.Receiving)
+			if (!ConnectWorkstation() || m_session.State != BufferState.Receiving)
 			{
 				return;
 			}
@@ -919,7 +919,7 @@ namespace Selvaren.Net
 
 		private void CompleteResponse(string response)
 		{
-			m_session.SetResponse(response);
+			m_session.UserData = response;
 			m_session.StartReceiving();
 		}
 		private bool EnsureConnected()
@@ -999,7 +999,7 @@ namespace Selvaren.Net
 				ExceptionMessage = "1001";
 				return CommandResult.ExceptionError;
 			}
-			if (!m_session.IsReady())
+			if (!m_session.IsReady)
 			{
 				return CommandResult.Busy;
 			}
@@ -1043,7 +1043,7 @@ namespace Selvaren.Net
 			{
 				return CommandResult.ConnectionFailed;
 			}
-			if (!m_session.IsReady())
+			if (!m_session.IsReady)
 			{
 				return CommandResult.Busy;
 			}
