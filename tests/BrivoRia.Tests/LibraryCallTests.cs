@@ -148,7 +148,8 @@ namespace BrivoRia.Tests
                 {
                     foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
                     {
-                        texts.Add(string.Join(" ", box.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text)));
+                        // Mono's message box draws its text and keeps it in a field.
+                        texts.Add(box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box) as string);
                         box.Close();
                     }
                 };

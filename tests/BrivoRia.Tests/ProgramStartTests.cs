@@ -20,6 +20,16 @@ namespace BrivoRia.Tests
             }
         }
 
+        /// <summary>
+        /// What File > Exit does to the main window (Application.Exit would end later message loops).
+        /// </summary>
+        internal static void StopProgram(Form form)
+        {
+            typeof(Form1).GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { new FormClosingEventArgs(CloseReason.ApplicationExitCall, false) });
+            form.Dispose();
+        }
+
         [Fact]
         public void Form1_StartsLogsTheDatabaseErrorAndClosesToTheTray()
         {
@@ -46,7 +56,7 @@ namespace BrivoRia.Tests
             }
             finally
             {
-                Application.Exit();
+                StopProgram(form);
             }
         }
     }

@@ -28,6 +28,9 @@ namespace BrivoRia.DB.EF {
                                        new RequestStatus() { Id = 3, Title = StatusType.Completed.ToString() },
                                        new RequestStatus() { Id = 4, Title = StatusType.Error.ToString() } });
 
+        // WorkstationRequestRepository.UpdateStatus writes the status through this view.
+        context.Database.ExecuteSqlCommand("CREATE VIEW WorkstationRequests AS SELECT WorkstationId, RequestId, RequestStatusId AS Status FROM WorkstationRequest");
+
         // Saved before the drops, so if a drop throws, the rows stay and the guard skips the drops
         // on later runs.
         context.SaveChanges();
