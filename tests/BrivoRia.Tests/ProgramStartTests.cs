@@ -25,8 +25,10 @@ namespace BrivoRia.Tests
         /// </summary>
         internal static void StopProgram(Form form)
         {
-            typeof(Form1).GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(form, new object[] { new FormClosingEventArgs(CloseReason.ApplicationExitCall, false) });
+            // The teardown joins threads that may be waiting for this thread's message loop.
+            var stopping = System.Threading.Tasks.Task.Run(() => typeof(Form1).GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { new FormClosingEventArgs(CloseReason.ApplicationExitCall, false) }));
+            PumpUntil(() => stopping.IsCompleted);
             form.Dispose();
         }
 
