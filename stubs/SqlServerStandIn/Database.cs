@@ -147,6 +147,7 @@ public class Database
             try { declared = reader.GetDataTypeName(i); } catch (Exception) { }
             SqlType type = step.Hints.TryGetValue(i, out var hint) ? hint : TypeOf(declared, rows.Select(r => r[i]));
             columns.Add((reader.GetName(i), type));
+            Program.Log($"   column {reader.GetName(i)}: {declared} -> {type}");
         }
         w.ColumnMetadata(columns);
         foreach (var row in rows)
@@ -169,9 +170,10 @@ public class Database
     /// </summary>
     static SqlType TypeOf(string declared, IEnumerable<object> values)
     {
-        if (declared is "INTEGER" or "REAL" or "TEXT" or "BLOB" or null)
+        if (declared is "INTEGER" or "TEXT" or "BLOB" or null)
         {
-            // No declared type: SQLite names the storage class, so the values decide.
+            // No declared type: SQLite names the storage class, so the values decide (REAL is
+            // also what SQLite gives for a column declared real, which SQL Server reads as real).
             object first = values.FirstOrDefault(v => v is not DBNull);
             declared = first switch { long => "integer", double => "float", byte[] => "varbinary(max)", null => "int", _ => "nvarchar(max)" };
         }
