@@ -50,7 +50,7 @@ namespace BrivoRia.Tests
                 Assert.Contains("SNI", (string)log.Items[0]);
                 var status = (StatusStrip)form.Controls.Find("statusStrip1", true).Single();
                 Assert.Contains(Application.ProductVersion, status.Items["lblAppVersion"].Text);
-                Assert.True(Directory.Exists(Path.Combine(Application.StartupPath, "Drop")));
+                Assert.True(Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "brivoria-drop")));
                 // Closing the window only hides it; the program goes on in the tray.
                 form.Close();
                 Assert.False(form.Visible);

@@ -28,7 +28,8 @@ namespace BrivoRia
         NotifyIcon sysTryIcon = new NotifyIcon();
         System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
         PersianCalendar pc = new PersianCalendar();
-        FileDropWatcher fileDropWatcher = new FileDropWatcher(Path.Combine(Application.StartupPath, "Drop"));
+        // The watcher lowercases the paths of new files, so on Linux its folder needs a lowercase path.
+        FileDropWatcher fileDropWatcher = new FileDropWatcher(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "brivoria-drop"));
         public Form1()
         {
             InitializeComponent();

@@ -105,6 +105,24 @@ namespace WorkstationFileSync
 
 		private void ProcessCheckFile(object a)
 		{
+			try
+			{
+				string text = a.ToString();
+				string[] array = this.ParseChannels(this.ReadFile(text));
+				if (array.Count<string>() > 0)
+				{
+					this.DeleteFile(text);
+					foreach (string channel in array)
+					{
+						Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == channel);
+						this.ReportMessage(workstation == null ? string.Format("{0} : پیدا نشد.", channel) : string.Format("{0} : {1}", channel, workstation.WorkstationStatus));
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				this.ReportMessage(ex.Message);
+			}
 		}
 
 		private void ProcessPluAllFile(object a)
