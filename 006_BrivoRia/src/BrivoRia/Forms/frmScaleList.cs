@@ -25,7 +25,9 @@ namespace BrivoRia.Forms
             lvScales.Columns.Add("IP Address", 160);
             lvScales.Columns.Add("Port", 80);
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };
+            btnAdd.Name = "btnAdd";
             btnAdd.Text = "+";
+            btnDelete.Name = "btnDelete";
             btnDelete.Text = "-";
             btnAdd.Click += btnAdd_Click;
             btnDelete.Click += btnDelete_Click;
