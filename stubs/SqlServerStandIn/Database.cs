@@ -22,7 +22,10 @@ public class Database
         connection.CreateFunction("db_id", (string database) => File.Exists(FileOf(database)) ? (int?)1 : null);
     }
 
-    static string FileOf(string name) => Path.Combine(Program.DataFolder, name + ".db");
+    /// <summary>
+    /// Database names compare without case, as SQL Server's do.
+    /// </summary>
+    public static string FileOf(string name) => Path.Combine(Program.DataFolder, name.ToLowerInvariant() + ".db");
 
     /// <summary>
     /// A database exists from its first use.

@@ -182,7 +182,7 @@ public static class Translator
         }
         if (head.StartsWith("DROP DATABASE"))
         {
-            File.Delete(Path.Combine(Program.DataFolder, tokens[2].Name + ".db"));
+            File.Delete(Database.FileOf(tokens[2].Name));
             return step;
         }
         if (head.StartsWith("DROP PROCEDURE") || head.StartsWith("DROP PROC"))
