@@ -25,7 +25,7 @@ namespace Selvaren.CMP
         protected override void OnTextChanged(EventArgs e)
         {
             string[] parts = Text.Split('.');
-            IsValid = parts.Length == 4 && parts.All(p => p.Length > 0 && p.Length <= 3 && p.All(char.IsDigit) && int.Parse(p) <= 255);
+            IsValid = parts.Length == 4 && parts.All(p => p.Length > 0 && p.Length <= 3 && p.All(c => c >= '0' && c <= '9') && int.Parse(p) <= 255);
             base.OnTextChanged(e);
         }
     }
