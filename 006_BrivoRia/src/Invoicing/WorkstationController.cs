@@ -36,13 +36,9 @@ namespace Invoicing
         /// </summary>
         public void LoadWorkstations()
         {
-            var repository = new WorkstationNodeRepository();
-            var nodes = repository.GetAll(x => true);
+            var nodes = ReadNodes(new WorkstationNodeRepository());
             if (nodes == null)
-            {
-                ErrorRaised?.Invoke(repository.LastError);
                 return;
-            }
             foreach (WorkstationNode node in nodes)
             {
                 CommandResult result = AddWorkstation(node.IPAddress, node.Port, false);
@@ -80,18 +76,26 @@ namespace Invoicing
         public void SaveWorkstationNodes()
         {
             var repository = new WorkstationNodeRepository();
-            var nodes = repository.GetAll(x => true);
+            var nodes = ReadNodes(repository);
             if (nodes == null)
-            {
-                ErrorRaised?.Invoke(repository.LastError);
                 return;
-            }
             int id = nodes.Select(x => x.Id).DefaultIfEmpty(0).Max();
             foreach (Workstation ws in Workstations.Where(w => !nodes.Any(n => n.IPAddress == w.IPAddress)))
             {
                 if (!repository.Add(new WorkstationNode { Id = ++id, IPAddress = ws.IPAddress, Port = ws.Port }))
                     ErrorRaised?.Invoke(repository.LastError);
             }
+        }
+
+        /// <summary>
+        /// The stored scale nodes, or null after raising the error that kept them from loading.
+        /// </summary>
+        private List<WorkstationNode> ReadNodes(WorkstationNodeRepository repository)
+        {
+            var nodes = repository.GetAll(x => true)?.ToList();
+            if (nodes == null)
+                ErrorRaised?.Invoke(repository.LastError);
+            return nodes;
         }
 
         public void RemoveWorkstation(string ip)
