@@ -58,13 +58,13 @@ public class Database
                 if (statement[0].Is("IF"))
                 {
                     var (condition, then, otherwise) = Translator.SplitIf(statement);
-                    var test = Translator.Translate(Translator.Tokenize("SELECT CASE WHEN " + string.Join(" ", condition.Select(Quote)) + " THEN 1 ELSE 0 END"), this);
+                    var test = Translator.Translate(Translator.Tokenize("SELECT CASE WHEN " + string.Join(" ", condition.Select(Quote)) + " THEN 1 ELSE 0 END"));
                     using var command = Command(test.Sql, parameters);
                     statement = Convert.ToInt64(command.ExecuteScalar()) == 1 ? then : otherwise;
                     if (statement.Count == 0)
                         continue;
                 }
-                var step = Translator.Translate(statement, this);
+                var step = Translator.Translate(statement);
                 if (step.Error != null)
                 {
                     w.Error(step.Error.Value.Number, 16, step.Error.Value.Message);

@@ -169,7 +169,7 @@ public class TokenWriter
         return inner.ToArray();
     }
 
-    public TokenWriter Error(int number, byte severity, string message, bool info = false)
+    public TokenWriter Error(int number, byte severity, string message)
     {
         byte[] body = Token(b =>
         {
@@ -177,7 +177,7 @@ public class TokenWriter
             b.Write((ushort)message.Length); b.Write(Encoding.Unicode.GetBytes(message));
             b.Write((byte)0); b.Write((byte)0); b.Write(1);
         });
-        w.Write(info ? (byte)0xAB : (byte)0xAA); w.Write((ushort)body.Length); w.Write(body);
+        w.Write((byte)0xAA); w.Write((ushort)body.Length); w.Write(body);
         return this;
     }
 

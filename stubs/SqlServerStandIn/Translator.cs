@@ -162,7 +162,7 @@ public static class Translator
         return (tokens.GetRange(1, then - 1), tokens.GetRange(then, otherwise - then), tokens.Skip(otherwise + 1).ToList());
     }
 
-    public static Step Translate(List<Token> tokens, Database db)
+    public static Step Translate(List<Token> tokens)
     {
         var step = new Step();
         string head = string.Join(" ", tokens.Take(3).Select(t => t.Upper));
@@ -204,7 +204,10 @@ public static class Translator
         if (head.StartsWith("CREATE VIEW"))
             viewTrigger = ViewTrigger(tokens);
         if (tokens[0].Is("CREATE") && tokens.Take(5).Any(t => t.Is("INDEX")))
-            return Translated(step, RenameIndex(tokens, Target(tokens.FindIndex(t => t.Is("INDEX")) + 1).Name));
+        {
+            step.Sql = RenameIndex(tokens, Target(tokens.FindIndex(t => t.Is("INDEX")) + 1).Name);
+            return step;
+        }
         if (tokens[0].Is("DROP") && tokens[1].Is("INDEX"))
         {
             string table = tokens[tokens.FindIndex(t => t.Is("ON")) + 1 is int o && tokens[o].IsDbo ? o + 2 : o].Name;
@@ -292,12 +295,6 @@ public static class Translator
         step.Sql = sql;
         if (list[0].Is("SELECT"))
             step.Hints = Hints(Tokenize(sql));
-        return step;
-    }
-
-    static Step Translated(Step step, string sql)
-    {
-        step.Sql = sql;
         return step;
     }
 
