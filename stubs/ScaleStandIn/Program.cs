@@ -2,7 +2,8 @@
 // loopback port, reads the frames Selvaren.Net.Workstation writes ("@#@", command byte, data,
 // checksum, "##", every byte XORed with the key derived from the client's address; raw "~$#"
 // commands; '^' keep-alive bytes; packed PLU frames), prints and keeps what it is sent, and answers
-// framed as "DS" ... "##". Invoices come from a sales file (one sale a line, see the README):
+// framed as "DS" ... "##". Invoices come from a sales file (one sale a line, see the README); the
+// number of them taken is kept beside it in served.txt, so a restarted stand-in serves only the rest:
 //
 //   dotnet run --project stubs/ScaleStandIn -- [--port 8899] [--sales sales.txt]
 using System.Net;
@@ -15,7 +16,8 @@ public static class Program
 {
     static readonly object Sync = new object();
     static string salesFile;
-    static int served;        // invoices taken by the client (answered with "next")
+    static int served;        // invoices taken by the client (answered with "next"), kept in servedFile
+    static string servedFile;
     static readonly List<string> Kept = new List<string>();
     static Encoding Text;
 
@@ -30,9 +32,14 @@ public static class Program
             if (args[i] == "--port") port = int.Parse(args[i + 1]);
             if (args[i] == "--sales") salesFile = args[i + 1];
         }
+        if (salesFile != null)
+        {
+            servedFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(salesFile)), "served.txt");
+            if (File.Exists(servedFile)) served = int.Parse(File.ReadAllText(servedFile));
+        }
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
-        Print($"scale stand-in on 127.0.0.1:{port}, sales from {salesFile ?? "(none)"}");
+        Print($"scale stand-in on 127.0.0.1:{port}, sales from {salesFile ?? "(none)"}, {served} taken");
         while (true)
         {
             TcpClient client = listener.AcceptTcpClient();
@@ -167,7 +174,11 @@ public static class Program
         List<Sale> sales = Sales();
         lock (Sync)
         {
-            if (command == 61 && served < sales.Count) served++;
+            if (command == 61 && served < sales.Count)
+            {
+                served++;
+                if (servedFile != null) File.WriteAllText(servedFile, served.ToString());
+            }
             if (served >= sales.Count) return "DSNO##";
             Print($"[{peer}] invoice {sales[served].Serial} ({(command == 60 ? "first" : command == 61 ? "next" : "again")})");
             return sales[served].Record;

@@ -36,6 +36,7 @@ namespace BrivoRia.Forms
             Controls.Add(lvScales);
             Controls.Add(buttons);
             ClientSize = new System.Drawing.Size(320, 240);
+            FormBorderStyle = FormBorderStyle.FixedToolWindow;
             StartPosition = FormStartPosition.CenterParent;
             Text = "Scales";
             Load += (sender, e) => LoadScales();
