@@ -309,6 +309,9 @@ namespace Selvaren.Service.Common
                     detailCommand.Parameters.Add("@total_price", System.Data.SqlDbType.Int);
 
                     connection.Open();
+                    // Disposed uncommitted, the transaction takes back the header and every line.
+                    using var transaction = connection.BeginTransaction();
+                    headerCommand.Transaction = detailCommand.Transaction = transaction;
 
                     var headerResult = headerCommand.ExecuteScalar();
                     // Without an identity value no lines are written and the call returns false.
@@ -324,9 +327,9 @@ namespace Selvaren.Service.Common
                     // Item_no 3.
                     int itemNo = 1;
 
-                    // The inserts share no transaction. If a line fails, the header and earlier
-                    // lines stay stored and false is returned. An empty details list stores only
-                    // the header and returns true.
+                    // The inserts share one transaction. If a line fails, nothing stays stored
+                    // and false is returned. An empty details list stores only the header and
+                    // returns true.
                     foreach (var detail in details)
                     {
                         detailCommand.Parameters["@headerRowID"].Value = headerRowId;
@@ -346,6 +349,7 @@ namespace Selvaren.Service.Common
                         detailCommand.ExecuteScalar();
                     }
 
+                    transaction.Commit();
                     connection.Close();
 
                     return true;

@@ -107,7 +107,7 @@ namespace Selvaren.Service.Common
 
             // Runs after both branches, so it also applies to a direct connection string and to a
             // marker typed into Password.
-            if (_stConnectionString.Contains(_stWelnotixReplacement))
+            if (_stConnectionString != null && _stConnectionString.Contains(_stWelnotixReplacement))
             {
                 _stConnectionString = _stConnectionString.Replace(_stWelnotixReplacement, _stWelnotixPassword);
             }

@@ -52,12 +52,12 @@ namespace Selvaren.Service.Common
                     return true;
                 }
 
-                StreamReader stream = new StreamReader(this.WorkstationListPath);
+                using StreamReader stream = new StreamReader(this.WorkstationListPath);
 
                 XmlSerializer serializer = new XmlSerializer(typeof(List<WorkstationNode>));
 
                 // A malformed file fails here, before any station is added, and the method returns
-                // false.
+                // false; the reader is closed all the same.
                 List<WorkstationNode> liWorkstationNodeList = (List<WorkstationNode>)serializer.Deserialize(stream);
 
                 foreach (WorkstationNode it in liWorkstationNodeList)

@@ -41,8 +41,9 @@ namespace Selvaren.CMP
                         {
                             string cellCoordinate = GetCellCoordinate(cell);
                             // A cell whose column letter is not in the header row makes tempRow
-                            // throw, and the whole read returns null.
-                            if (cellCoordinate != string.Empty)
+                            // throw, and the whole read returns null. A cell with no value stays
+                            // DBNull, like a missing one.
+                            if (cellCoordinate != string.Empty && cell.CellValue != null)
                                 tempRow[cellCoordinate] = GetCellValue(spreadSheetDocument, cell);
                         }
                         dt.Rows.Add(tempRow);
@@ -91,9 +92,9 @@ namespace Selvaren.CMP
                 string unitText = row["Đơn vị"].ToString();
                 // Any unit other than PIECE or NET_WEIGHT is stored as 'A'.
                 if (unitText == "PIECE")
-                    plu.unit = (byte)'W';
-                else if (unitText == "NET_WEIGHT")
                     plu.unit = (byte)'Q';
+                else if (unitText == "NET_WEIGHT")
+                    plu.unit = (byte)'W';
                 else
                     plu.unit = (byte)'A';
                 pluList.Add(plu);
@@ -121,7 +122,8 @@ namespace Selvaren.CMP
         private static string GetCellValue(SpreadsheetDocument document, Cell cell)
         {
             SharedStringTablePart stringTablePart = document.WorkbookPart.SharedStringTablePart;
-            // A cell with no value element makes CellValue null and throws here.
+            // A cell with no value element makes CellValue null and throws here; ReadExcelFile
+            // passes none.
             string value = cell.CellValue.InnerXml;
 
             if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)

@@ -129,11 +129,15 @@ public class Database
 
     void Run(Translator.Step step, Dictionary<string, object> parameters, TokenWriter w, byte done)
     {
+        long changesBefore = TotalChanges();
         using var command = Command(step.Sql, parameters);
         using var reader = command.ExecuteReader();
         if (reader.FieldCount == 0)
         {
-            w.Done(0x10 | 0x01, 0xC3, Math.Max(reader.RecordsAffected, 0), done);
+            // SQLite leaves out the rows that a view's INSTEAD OF trigger writes; SQL Server counts
+            // the rows updated through a view.
+            long affected = reader.RecordsAffected > 0 ? reader.RecordsAffected : TotalChanges() - changesBefore;
+            w.Done(0x10 | 0x01, 0xC3, affected, done);
             return;
         }
         var rows = new List<object[]>();
@@ -156,6 +160,12 @@ public class Database
         foreach (var row in rows)
             w.Row(columns, row);
         w.Done(0x10 | 0x01, 0xC1, rows.Count, done);
+    }
+
+    long TotalChanges()
+    {
+        using var command = Command("SELECT total_changes()", new Dictionary<string, object>());
+        return Convert.ToInt64(command.ExecuteScalar());
     }
 
     static object ToSqlite(object value) => value switch

@@ -27,8 +27,8 @@ namespace BrivoRia.Tests
             string cs = "Data Source=127.0.0.1,1433;Initial Catalog=T" + Guid.NewGuid().ToString("N").Substring(0, 10) + ";User ID=brivo;Password=brivo";
             BrivoRia.DB.Classes.Global.ConnectionString = cs;
             DataAccess.ConnectionString = cs;
-            // The first seed stops at dropping procedures a new database lacks (DbConfiguration.Seed).
-            try { using (var context = new BrivoRiaEntities()) context.RequestTypes.ToList(); } catch (Exception) { }
+            // The first seed passes over the procedures that a new database lacks (DbConfiguration.Seed).
+            using (var context = new BrivoRiaEntities()) context.RequestTypes.ToList();
             return cs;
         }
 
@@ -75,7 +75,8 @@ namespace BrivoRia.Tests
             Assert.True(pending.Add(new WorkstationRequest { WorkstationId = 2, RequestId = request.Id, RequestStatusId = (int)StatusType.Ready }));
             pending.Update(new WorkstationRequest { WorkstationId = 1, RequestId = request.Id, RequestStatusId = (int)StatusType.New });
             Assert.Equal(1, await pending.UpdateAsync(new WorkstationRequest { WorkstationId = 2, RequestId = request.Id, RequestStatusId = (int)StatusType.Error }));
-            pending.UpdateStatus(1, request.Id, StatusType.Completed);
+            Assert.Equal(1, pending.UpdateStatus(1, request.Id, StatusType.Completed));
+            Assert.Equal(0, pending.UpdateStatus(9, request.Id, StatusType.Completed));
             var stored = pending.GetAll().OrderBy(x => x.WorkstationId).Select(x => x.RequestStatusId).ToArray();
             Assert.Equal(new[] { (int)StatusType.Completed, (int)StatusType.Error }, stored);
         }
@@ -109,6 +110,23 @@ namespace BrivoRia.Tests
                 Assert.Equal(header.Receipt_time, headers[0].Receipt_time);
                 Assert.Equal(new[] { "1|xxxxxxxxxxxxxxxxxxxxxxxxxxxxx|W|3750", "2|bread|Q|1200" }, ReadLines(headers[0].RowID));
                 Assert.Single(ReadLines(headers[1].RowID));
+                int first = headers[0].RowID;
+                Assert.Equal(2, context.ReceiptDetails.Where(x => x.HeaderRowID == first).ToList().Count);
+            }
+
+            // A line that fails takes the header and the lines before it back with it.
+            using (var connection = new SqlConnection(DataAccess.ConnectionString))
+            using (var command = new SqlCommand("INSERT INTO ReceiptDetail (HeaderRowID, Item_no, Product_id) VALUES (@id, 2, 0)", connection))
+            {
+                command.Parameters.AddWithValue("@id", 3);
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+            Assert.False(DataAccess.InsertInvoice("127.0.0.1", header, details));
+            using (var context = new BrivoRiaEntities())
+            {
+                Assert.Equal(2, context.ReceiptHeaders.Count());
+                Assert.Equal(1, context.ReceiptDetails.Count(x => x.HeaderRowID == 3));
             }
         }
 

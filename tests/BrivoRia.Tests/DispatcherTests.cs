@@ -87,7 +87,7 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
-        public void Dispatcher_RefusesBadProductsAMissingSettingAndAScaleNotReady()
+        public void Dispatcher_MarksBadProductsAMissingSettingAndAScaleNotReadyOrNotLoadedAsErrors()
         {
             DatabaseTests.NewDatabase();
             Assert.True(new WorkstationNodeRepository().Add(new WorkstationNode { Id = 1, IPAddress = "127.0.0.1", Port = 8899 }));
@@ -97,19 +97,26 @@ namespace BrivoRia.Tests
             var dispatcher = Start(controller, log);
             try
             {
+                // A node added after the start is in the database but not in the dispatcher's list.
+                Assert.True(new WorkstationNodeRepository().Add(new WorkstationNode { Id = 3, IPAddress = "127.0.0.3", Port = 8899 }));
+                int notLoaded = Queue(BrivoRia.DB.Data.RequestType.Time, 3);
                 int barcode = Queue(BrivoRia.DB.Data.RequestType.PluAll, 1, Product(1, 10, "111"), Product(2, 11, "111"));
                 int product = Queue(BrivoRia.DB.Data.RequestType.PluAll, 1, Product(1, 10, "111"), Product(2, 10, "112"));
                 int price = Queue(BrivoRia.DB.Data.RequestType.PluAll, 1, Product(1, 10, "111", 100000000));
                 int setting = Queue(BrivoRia.DB.Data.RequestType.SystemSetting, 1);
                 int notReady = Queue(BrivoRia.DB.Data.RequestType.Time, 2);
+                // A request for a node that no table holds fails its pass, which says why.
+                Queue(BrivoRia.DB.Data.RequestType.Time, 9);
+                string noNode = Assert.Throws<InvalidOperationException>(() => new int[0].Single()).Message;
 
                 Assert.True(StandIns.WaitFor(() => Status(notReady) == (int)StatusType.Error, 60));
                 string lines = string.Join("\n", log.Items.Cast<string>());
                 Assert.Contains(StringTable.Get(-1071064534 ^ -1071070376), lines);
                 Assert.Contains(StringTable.Get(-359685596 ^ -359679090), lines);
                 Assert.Contains(StringTable.Get(unchecked(-(-2111160626)) ^ 2111167474), lines);
-                foreach (int refused in new[] { barcode, product, price, setting })
-                    Assert.Equal((int)StatusType.Ready, Status(refused));
+                foreach (int refused in new[] { notLoaded, barcode, product, price, setting })
+                    Assert.Equal((int)StatusType.Error, Status(refused));
+                Assert.True(StandIns.WaitFor(() => log.Items.Cast<string>().Any(l => l.EndsWith(": " + noNode))));
             }
             finally
             {

@@ -32,7 +32,7 @@ namespace BrivoRia.Tests
                 {
                     var row = new Row();
                     for (int c = 0; c < rows[r].Length; c++)
-                        row.Append(new Cell { CellReference = (char)('A' + c) + (r + 1).ToString(), DataType = CellValues.String, CellValue = new CellValue(rows[r][c]) });
+                        row.Append(new Cell { CellReference = (char)('A' + c) + (r + 1).ToString(), DataType = CellValues.String, CellValue = rows[r][c] == null ? null : new CellValue(rows[r][c]) });
                     data.Append(row);
                 }
                 sheetPart.Worksheet = new Worksheet(data);
@@ -46,13 +46,13 @@ namespace BrivoRia.Tests
         {
             string[] header = "A,B,C,D,E,F,G,H,I,J,K".Split(',');
             string path = WriteSheet(header,
-                new[] { "1", "10", "tea", "123", "500", "0", "", "5", "", "", "PIECE" },
+                new[] { "1", "10", "tea", "123", "500", "0", null, "5", "", "", "PIECE" },
                 new[] { "2", "11", "rice", "124", "600", "0", "", "5", "", "", "NET_WEIGHT" },
                 new[] { "3", "12", "salt", "125", "700", "0", "", "5", "", "", "BOX" });
             var list = new List<netPLU>();
             Assert.True(OpenXmlExcel.ReadPluFromExcelFile(list, path));
             Assert.Equal(new[] { 1, 2, 3 }, list.Select(p => p.memory));
-            Assert.Equal(new[] { (byte)'W', (byte)'Q', (byte)'A' }, list.Select(p => p.unit));
+            Assert.Equal(new[] { (byte)'Q', (byte)'W', (byte)'A' }, list.Select(p => p.unit));
             Assert.Equal("tea", list[0].name);
             Assert.Equal(500, list[0].price);
             Assert.Equal((byte)'N', list[0].attrib);

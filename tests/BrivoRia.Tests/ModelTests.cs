@@ -53,6 +53,20 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void ReceiptExport_WritesOneValuePerHeaderColumnInDisplayUnits()
+        {
+            var weighed = netReceiptDetail.Create(3, "0\n12\ntea\n2500\n1500\nW\n0\n0\n0");
+            Assert.Equal($"0,3,tea,12,{1.5m:0.000},{25m:0.00},{37.5m:0.00},0,W,0,0", weighed.GetWithComma());
+            var discounted = netReceiptDetail.Create(3, "1\n13\nbread\n400\n3\nQ\n10\n9\n33");
+            Assert.StartsWith($"1,3,bread,13,{3m:0.000},", discounted.GetWithComma());
+            Assert.Equal(netReceiptDetail.GetHeaderComma().Split(',').Length, discounted.GetWithComma().Split(',').Length);
+
+            var header = new netReceiptHeader();
+            Assert.True(netReceiptHeader.Parse(ref header, Header16, out _));
+            Assert.Equal(netReceiptHeader.GetHeaderComma().Split(',').Length, header.GetWithComma().Split(',').Length);
+        }
+
+        [Fact]
         public void SystemSettingCommandString_ListsEveryKey()
         {
             var setting = new netSystemSetting { GorfehName = "shop", WorkstationNumber = 2, AutoLogin = true, TaxAmount = 9, Currency = 4 };

@@ -67,7 +67,7 @@ namespace BrivoRia.Tests
         [Fact]
         public void SerializePlu_LaysOutTheFixedRecord()
         {
-            var plu = new netPLU { memory = 3, prod_id = 300, price = 1000, name = "tea", barcode = "12", unit = (byte)'W', attrib = 78, tax = 9, change_price = true, purchase_price = 7, stock = 8, point_order = 9 };
+            var plu = new netPLU { memory = 3, prod_id = 300, price = 1000, name = "tea", barcode = "12", unit = (byte)'W', attrib = 78, tax = 9, change_price = true, purchase_price = 7, stock = -8, point_order = 9 };
             byte[] bytes = ProtocolCodec.SerializePlu(plu);
             int barcodeLength = Workstation.BarcodeLength + 1;
             Assert.Equal(16 + 30 + barcodeLength + 4 + 12 + 12 + 4, bytes.Length);
@@ -78,6 +78,8 @@ namespace BrivoRia.Tests
             int flags = 46 + barcodeLength;
             Assert.Equal(new byte[] { (byte)'W', 78, 9, 1 }, bytes.Skip(flags).Take(4).ToArray());
             Assert.Equal(7, bytes[flags + 16]);
+            // Negative values go in two's complement.
+            Assert.Equal(new byte[] { 0xF8, 0xFF, 0xFF, 0xFF }, bytes.Skip(flags + 20).Take(4).ToArray());
             Assert.Null(ProtocolCodec.SerializePlu(new netPLU { barcode = "" }));
         }
 

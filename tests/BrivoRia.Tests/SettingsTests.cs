@@ -61,6 +61,9 @@ namespace BrivoRia.Tests
             Assert.Equal(7, SettingsStore.ReadingInvoiceDelay);
             Assert.Equal(250, SettingsStore.DelayBetweenCommands);
             Assert.Equal("Data Source=127.0.0.1,1433;Initial Catalog=Settings;User ID=brivo;Password=brivo", BrivoRia.DB.Classes.Global.ConnectionString);
+            // The registry holds the password encrypted, not as text.
+            using (var key = Registry.CurrentUser.OpenSubKey(ResourceStrings.StringTable.BjIkRjCZaB(577937823 ^ 577944905)))
+                Assert.IsType<byte[]>(key.GetValue(ResourceStrings.StringTable.BjIkRjCZaB(1121469640 ^ 1121474306)));
             Assert.NotEmpty(Registry.CurrentUser.OpenSubKey(RunKey).GetValue("BrileVio", "").ToString());
 
             using (var form = OpenSettings())
@@ -71,6 +74,14 @@ namespace BrivoRia.Tests
                 Find<Button>(form, "btnSaveSettings").PerformClick();
             }
             Assert.Equal("", Registry.CurrentUser.OpenSubKey(RunKey).GetValue("BrileVio", "").ToString());
+
+            // Ticked, the fields become the connection string that is saved, with the real password.
+            using (var form = OpenSettings())
+            {
+                Find<CheckBox>(form, "chkIsConnectionString").Checked = true;
+                Find<Button>(form, "btnSaveSettings").PerformClick();
+            }
+            Assert.Equal("Data Source=127.0.0.1,1433;Initial Catalog=Settings;Persist Security Info=True;User ID=brivo;Password=brivo", BrivoRia.DB.Classes.Global.ConnectionString);
         }
 
         [Fact]
@@ -88,10 +99,15 @@ namespace BrivoRia.Tests
                     delay.Text = text;
                     Assert.Equal(enabled, save.Enabled);
                 }
+                Find<TextBox>(form, "txtCommandDelay").Text = "";
+                Assert.False(save.Enabled);
+                Find<TextBox>(form, "txtCommandDelay").Text = "300";
                 Find<TextBox>(form, "txtDBName").Text = "";
                 Assert.False(save.Enabled);
 
+                // The box shows a connection string built from the fields: ticking it enables Save.
                 Find<CheckBox>(form, "chkIsConnectionString").Checked = true;
+                Assert.True(save.Enabled);
                 var direct = Find<TextBox>(form, "txtConnectionString");
                 direct.Text = "  ";
                 Assert.False(save.Enabled);

@@ -23,7 +23,7 @@ namespace BrivoRia.DB.Classes
             where K : DbContext
             where T : DbMigration
         {
-            DbContext context = Activator.CreateInstance<K>();
+            using DbContext context = Activator.CreateInstance<K>();
             T migration = Activator.CreateInstance<T>();
             // Up() only records operations on the migration; GetSql reads them afterwards, so this
             // call must come first.
@@ -36,7 +36,7 @@ namespace BrivoRia.DB.Classes
             where T : DbMigration
         {
             // Down steps are run only when the database exists; otherwise nothing is executed.
-            K context = Activator.CreateInstance<K>();
+            using K context = Activator.CreateInstance<K>();
             T migration = Activator.CreateInstance<T>();
             if (context.Database.Exists())
             {

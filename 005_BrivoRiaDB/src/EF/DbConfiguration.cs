@@ -31,8 +31,8 @@ namespace BrivoRia.DB.EF {
         // WorkstationRequestRepository.UpdateStatus writes the status through this view.
         context.Database.ExecuteSqlCommand("CREATE VIEW WorkstationRequests AS SELECT WorkstationId, RequestId, RequestStatusId AS Status FROM WorkstationRequest");
 
-        // Saved before the drops, so if a drop throws, the rows stay and the guard skips the drops
-        // on later runs.
+        // Saved before the drops; a procedure that the database never had (error 3701) is passed
+        // over, so the remaining drops still run.
         context.SaveChanges();
 
         String[] sql = new string[] {
@@ -46,7 +46,10 @@ namespace BrivoRia.DB.EF {
         };
 
         foreach (string item in sql) {
-          context.Database.ExecuteSqlCommand(item);
+          try {
+            context.Database.ExecuteSqlCommand(item);
+          } catch (System.Data.SqlClient.SqlException ex) when (ex.Number == 3701) {
+          }
         }
       }
     }

@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+using System.Data.Entity.Migrations;
+
 namespace BrivoRia.DB.Migrations
 {
     internal sealed class Configuration : System.Data.Entity.Migrations.DbMigrationsConfiguration<BrivoRia.DB.EF.BrivoRiaEntities>
@@ -49,16 +51,16 @@ namespace BrivoRia.DB.Migrations
                 Title = RdUuBq4tlSZMtYoUP6w.nVLMGv4LBDDntYy8WTj.egAKmsnpLV(1026744489 ^ 1026744747)
             });
             // One default workstation node with key 1, listening on port 8899.
-            _ = context.WorkstationNodes.Add(new BrivoRia.DB.EF.WorkstationNode
+            context.WorkstationNodes.AddOrUpdate(new BrivoRia.DB.EF.WorkstationNode
             {
                 Id = 1,
                 IPAddress = RdUuBq4tlSZMtYoUP6w.nVLMGv4LBDDntYy8WTj.egAKmsnpLV(435777876 ^ 135256591 ^ 301378123),
                 Port = 8899
             });
-            // These lists are only staged on the context. Their rows are written when the migrator
-            // saves after Seed returns.
-            context.RequestStatus.AddRange(requestStatuses);
-            context.RequestTypes.AddRange(requestTypes);
+            // These lists are only staged on the context, added or updated by their Ids. Their rows
+            // are written when the migrator saves after Seed returns.
+            context.RequestStatus.AddOrUpdate(requestStatuses.ToArray());
+            context.RequestTypes.AddOrUpdate(requestTypes.ToArray());
             base.Seed(context);
         }
     }

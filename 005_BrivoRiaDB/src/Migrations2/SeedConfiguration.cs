@@ -25,16 +25,16 @@ namespace Migrations2
 
 
 
-            // Entities are only queued on the context here; the framework saves them after Seed
-            // returns.
-            context.WorkstationNodes.Add(new WorkstationNode()
+            // Entities are only queued on the context here, added or updated by their Ids; the
+            // framework saves them after Seed returns.
+            context.WorkstationNodes.AddOrUpdate(new WorkstationNode()
             {
                 Id = 1,
                 IPAddress = "127.0.0.1",
                 Port = 8899
             });
-            context.RequestStatus.AddRange(requestStatuses);
-            context.RequestTypes.AddRange(requestTypes);
+            context.RequestStatus.AddOrUpdate(requestStatuses.ToArray());
+            context.RequestTypes.AddOrUpdate(requestTypes.ToArray());
 
             base.Seed(context);
 

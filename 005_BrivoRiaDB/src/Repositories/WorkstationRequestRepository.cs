@@ -35,8 +35,8 @@ namespace BrivoRia.DB.Repositories
             }
         }
         /// <summary>
-        /// Sets the status of the row matching both the request and the workstation; a pair with no
-        /// row updates nothing.
+        /// Sets the status of the row matching both the request and the workstation and returns the
+        /// number of rows updated (0 for a pair with no row), or -1 when the update fails.
         /// </summary>
         public int UpdateStatus(int workstationId, int requestId, StatusType status)
         {
@@ -48,10 +48,8 @@ namespace BrivoRia.DB.Repositories
                     // The {0}..{2} placeholders become SQL parameters, so the values are not
                     // spliced into the command text.
                     string query = "update WorkstationRequests set Status={0} where RequestId={1} and WorkstationId={2} ";
-                    context.Database.ExecuteSqlCommand(query, (int)status, requestId, workstationId);
+                    return context.Database.ExecuteSqlCommand(query, (int)status, requestId, workstationId);
                 }
-                // Returns -1 on success and on failure alike.
-                return -1;
             }
             catch (Exception)
             {

@@ -180,6 +180,8 @@ namespace BrivoRia
             _workstationManager.StopAll();
             fileDropWatcher.StopWatching();
             fileDropWatcher.Dispose();
+            // Disposing the tray icon takes it out of the tray.
+            sysTryIcon.Dispose();
             base.OnFormClosing(e);
         }
         }
@@ -271,13 +273,14 @@ namespace BrivoRia
         private void SyncDateTime_Click(object sender, EventArgs e)
         {
             Button button = (Button)sender;
-            button.Enabled = true;
+            // Disabled until the send below ends, so a second click cannot start another one.
+            button.Enabled = false;
             // The whole send loop runs on a pool thread, so each per-workstation Log call marshals
             // back through Invoke.
             Task.Factory.StartNew(() =>
             {
                 IList<Selvaren.Net.Workstation> workstations = _workstationManager.GetCheckedWorkstations();
-                if (workstations == null) return;
+                if (workstations == null) { Invoke(new Action(() => button.Enabled = true)); return; }
 
                 foreach (Selvaren.Net.Workstation ws in workstations)
                 {

@@ -12,6 +12,8 @@ using System.Xml.Serialization;
 using ProductImport;
 using ResourceStrings;
 using System.Data.SqlClient;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace RegistrySettings
 {
@@ -144,7 +146,10 @@ namespace RegistrySettings
             {
                 // Missing values fall back to defaults: empty login, false for the direct-string
                 // flag, 10 for the invoice delay and 300 for the command delay.
-                Password = Key.GetValue(StringTable.BjIkRjCZaB(892445928 << 1 ^ 1784896026), "").ToString();
+                // The password is kept encrypted for the current user (DPAPI); a value saved as
+                // plain text before reads as it is.
+                object storedPassword = Key.GetValue(StringTable.BjIkRjCZaB(892445928 << 1 ^ 1784896026), "");
+                Password = storedPassword is byte[] protectedPassword ? Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPassword, null, DataProtectionScope.CurrentUser)) : storedPassword.ToString();
                 DatabaseServer = Key.GetValue(StringTable.BjIkRjCZaB(1224566974 >> 3 ^ 153071619), StringTable.BjIkRjCZaB(~880713327 ^ -880706396)).ToString();
                 DatabaseName = Key.GetValue(StringTable.BjIkRjCZaB(-1512734905 ^ -1512742275), StringTable.BjIkRjCZaB(-1764056263 ^ -1764049297)).ToString();
                 UserId = Key.GetValue(StringTable.BjIkRjCZaB(320259462 ^ 320264434), "").ToString();
@@ -203,8 +208,8 @@ namespace RegistrySettings
         {
             try
             {
-                // The password is written as plain text.
-                Key.SetValue(StringTable.BjIkRjCZaB(1121469640 ^ 1121474306), Password);
+                // The password is written encrypted for the current user (DPAPI).
+                Key.SetValue(StringTable.BjIkRjCZaB(1121469640 ^ 1121474306), ProtectedData.Protect(Encoding.UTF8.GetBytes(Password), null, DataProtectionScope.CurrentUser), RegistryValueKind.Binary);
                 Key.SetValue(StringTable.BjIkRjCZaB(-1515457098 >> 3 ^ -189439070), DatabaseServer);
                 Key.SetValue(StringTable.BjIkRjCZaB(-247513539 ^ -247520505), DatabaseName);
                 Key.SetValue(StringTable.BjIkRjCZaB(346774632 ^ -1514651958 + 1861419602), UserId);

@@ -39,7 +39,6 @@ namespace RequestDispatch
         {
             try
             {
-                isRunning = true;
                 while (isRunning)
                 {
                     // Sleeping both before and after processing gives at least two seconds per
@@ -77,8 +76,8 @@ namespace RequestDispatch
                 // Check if workstation is connected
                 var node = Workstations.SingleOrDefault(x => x.IPAddress.Equals(workstation.IPAddress));
                 // The node is found by IP address in the in-memory list given to Start, not in the
-                // database.
-                if (node.WorkstationStatus != WorkstationStatus.Ready)
+                // database; a node missing from that list counts as unavailable.
+                if (node?.WorkstationStatus != WorkstationStatus.Ready)
                 {
                     result = CommandResult.WorkstationUnavailable;
                 }
@@ -99,10 +98,13 @@ namespace RequestDispatch
                             {
                                 // Take the required settings to send
                                 var setting = systemSettingRepository.GetAll(x => x.RequestId == request.RequestId).SingleOrDefault();
-                                // With no setting row for this request, the method returns before
-                                // any status is written.
+                                // With no setting row for this request, the request is marked Error
+                                // and the method returns.
                                 if (setting is null)
+                                {
+                                    workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Error);
                                     return;
+                                }
                                 GLog.Log(node.IPAddress, StringTable.Get(1415637944 ^ 1707311559 ^ 832795511));
                                 result = node.SendSystemSetting(ToNetSystemSetting(setting));
                                 break;
@@ -121,6 +123,7 @@ namespace RequestDispatch
                                 if (products.Where(x => !string.IsNullOrWhiteSpace(x.Barcode)).GroupBy(x => x.Barcode.Trim(), x => x).Where(e => e.Count() > 1).Count() > 0)
                                 {
                                     GLog.Log(StringTable.Get(-1071064534 ^ -1071070376));
+                                    workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Error);
                                     return;
                                 }
                                 // Check if product number is duplicate
@@ -128,6 +131,7 @@ namespace RequestDispatch
                                     .Count() > 0)
                                 {
                                     GLog.Log(StringTable.Get(-359685596 ^ -359679090));
+                                    workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Error);
                                     return;
                                 }
                                 // Convert 
@@ -136,10 +140,13 @@ namespace RequestDispatch
                                 foreach (var item in products)
                                 {
                                     // One product failing validation aborts the whole transfer.
-                                    // The items already converted are discarded and no status is
-                                    // recorded.
+                                    // The items already converted are discarded and the request is
+                                    // marked Error.
                                     if (!ValidatePlu(item))
+                                    {
+                                        workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Error);
                                         return;
+                                    }
                                     listProduct.Add(ToNetPlu(item));
                                 }
                                 // Send to workstation
@@ -172,7 +179,7 @@ namespace RequestDispatch
                     }
                 }
 
-                GLog.Log(node.IPAddress, string.Format(StringTable.Get(1626577436 ^ 1626570784), result));
+                GLog.Log(workstation.IPAddress, string.Format(StringTable.Get(1626577436 ^ 1626570784), result));
 
                 if (result == CommandResult.ExceptionError)
                 {
@@ -181,8 +188,8 @@ namespace RequestDispatch
             }
 
             // A request is marked Completed only when the result equals 0, and Error for any other
-            // value except None. The early returns above exit before this point, so they skip both
-            // the status write and the delay below, leaving the stored status as it was.
+            // value except None. The early returns above for a missing setting row and a duplicate
+            // or invalid product mark Error themselves and skip the delay below.
             if (result is 0)
             {
                 workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Completed);
@@ -334,8 +341,8 @@ namespace RequestDispatch
         #endregion
         #region ب)حلقه بروزرسانی
         /// <summary>
-        /// This is async void and every exception is swallowed. RunLoop does not await it, so the
-        /// loop's sleeps only pace calls and do not wait for an awaited reader call to finish.
+        /// This is async void and every exception is logged, not thrown. RunLoop does not await it,
+        /// so the loop's sleeps only pace calls and do not wait for an awaited reader call to finish.
         /// </summary>
         async void ProcessPending()
         {
@@ -370,8 +377,9 @@ namespace RequestDispatch
                     MarkInvoiceRead();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GLog.Log(ex.Message);
             }
         }
         #endregion
@@ -396,8 +404,12 @@ namespace RequestDispatch
             // workstations used here.
             Workstations = new List<Workstation>(workstationNodes);
             NetworkManager.ReadInvoice(true);
-            // isRunning is set by the worker thread itself, inside RunLoop.
-            if (!isRunning) workerThread.Start();
+            // isRunning is set here, before the worker thread starts, so an early Dispose stops it.
+            if (!isRunning)
+            {
+                isRunning = true;
+                workerThread.Start();
+            }
         }
         #endregion
         #region د) تخریب کردن

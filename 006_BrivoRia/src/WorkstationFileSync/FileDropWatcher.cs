@@ -197,34 +197,44 @@ namespace WorkstationFileSync
 					else
 					{
 						// Invoice reading is paused for the send and resumed afterwards only if it
-						// was running before. If the send throws, the outer catch skips the
-						// resume, and the remaining channels are not processed.
+						// was running before. If the send throws, the error is reported, reading
+						// resumes all the same and the remaining channels are still processed.
 						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
 							flag = true;
 							workstation.StopReadingInvoice();
 						}
-						// The out count is overwritten for each workstation, and only the last
-						// value remains.
-						CommandResult result = workstation.SendPLUAll(b.ToList<netPLU>(), out num);
-						if (result != CommandResult.OK)
+						try
 						{
-							if (result == CommandResult.ExceptionError)
+							// The out count is overwritten for each workstation, and only the last
+							// value remains.
+							CommandResult result = workstation.SendPLUAll(b.ToList<netPLU>(), out num);
+							if (result != CommandResult.OK)
 							{
-								this.ReportMessage(workstation.LastError);
+								if (result == CommandResult.ExceptionError)
+								{
+									this.ReportMessage(workstation.LastError);
+								}
+								else
+								{
+									this.ReportMessage(result.ToString());
+								}
 							}
 							else
 							{
-								this.ReportMessage(result.ToString());
+								this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
 							}
 						}
-						else
+						catch (Exception ex)
 						{
-							this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
+							this.ReportMessage(ex.Message);
 						}
-						if (flag)
+						finally
 						{
-							workstation.StartReadingInvoice();
+							if (flag)
+							{
+								workstation.StartReadingInvoice();
+							}
 						}
 					}
 				}
@@ -254,28 +264,38 @@ namespace WorkstationFileSync
 							flag = true;
 							workstation.StopReadingInvoice();
 						}
-						foreach (netPLU netPLU in b)
+						try
 						{
-							CommandResult result = workstation.SendPLUSingle(netPLU);
-							if (result != CommandResult.OK)
+							foreach (netPLU netPLU in b)
 							{
-								if (result == CommandResult.ExceptionError)
+								CommandResult result = workstation.SendPLUSingle(netPLU);
+								if (result != CommandResult.OK)
 								{
-									this.ReportMessage(workstation.LastError);
+									if (result == CommandResult.ExceptionError)
+									{
+										this.ReportMessage(workstation.LastError);
+									}
+									else
+									{
+										this.ReportMessage(result.ToString());
+									}
 								}
 								else
 								{
-									this.ReportMessage(result.ToString());
+									this.ReportMessage(string.Format("{0} : {1} : {2}", netPLU.memory, text, result.ToString()));
 								}
 							}
-							else
-							{
-								this.ReportMessage(string.Format("{0} : {1} : {2}", netPLU.memory, text, result.ToString()));
-							}
 						}
-						if (flag)
+						catch (Exception ex)
 						{
-							workstation.StartReadingInvoice();
+							this.ReportMessage(ex.Message);
+						}
+						finally
+						{
+							if (flag)
+							{
+								workstation.StartReadingInvoice();
+							}
 						}
 					}
 				}
@@ -302,11 +322,21 @@ namespace WorkstationFileSync
 							flag = true;
 							workstation.StopReadingInvoice();
 						}
-						CommandResult result = workstation.SendUserList(b.ToList<netUser>());
-						this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
-						if (flag)
+						try
 						{
-							workstation.StartReadingInvoice();
+							CommandResult result = workstation.SendUserList(b.ToList<netUser>());
+							this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
+						}
+						catch (Exception ex)
+						{
+							this.ReportMessage(ex.Message);
+						}
+						finally
+						{
+							if (flag)
+							{
+								workstation.StartReadingInvoice();
+							}
 						}
 					}
 				}

@@ -145,41 +145,31 @@ namespace Selvaren.Model
             sb.Append(",");
             sb.Append(Product_id.ToString());
             sb.Append(",");
-            // Custom numeric formats with "0" placeholders on an int only pad decimals, they do
-            // not divide: 1500 prints as "1500.000", not "1.500".
-            sb.Append(Weight_quantity.ToString("0.000"));
+            // Weighed quantities are grams (10^-3), counted ones whole items; prices are 10^-2.
+            sb.Append((Unit == 'W' ? Weight_quantity / 1000m : Weight_quantity).ToString("0.000"));
             sb.Append(",");
-            sb.Append(Price.ToString("0.00"));
+            sb.Append((Price / 100m).ToString("0.00"));
             sb.Append(",");
-            sb.Append(Total_price.ToString("0.00"));
+            sb.Append((Total_price / 100m).ToString("0.00"));
             sb.Append(",");
-            // Row width varies: a zero discount writes one "0" with its separator, a non-zero one
-            // writes two fields each followed by a comma, so columns shift against the header.
+            // One discount column, like the header.
             if (Discount == 0)
                 sb.Append('0');
             else
-            {
                 sb.Append(Discount.ToString("0.00000000") + "%");
-                sb.Append(",");
-                sb.Append(Total_discount.ToString("0.00") + "%");
-                sb.Append(",");
-
-            }
+            sb.Append(",");
             // Unit holds the character code of 'W' or 'Q', so it is cast back to char to print the
             // letter; after a failed parse it is 0.
             sb.Append(((char)Unit));
             sb.Append(",");
-            // Same variable width as the discount branch; when tax is non-zero the row ends with a
-            // trailing comma.
+            // Two tax columns, tax and tax amount, like the header.
             if (PluTax == 0)
-                sb.Append('0');
+                sb.Append("0,0");
             else
             {
                 sb.Append(PluTax.ToString("0.00") + "%");
                 sb.Append(",");
                 sb.Append(Total_detail_tax.ToString("0.00") + "%");
-                sb.Append(",");
-
             }
             return sb.ToString();
         }

@@ -230,10 +230,6 @@ namespace Selvaren.Model
             // receipt_time and receipt_time2 header columns.
             sb.Append($"{persianCalendar.GetYear(Receipt_time)}/{persianCalendar.GetMonth(Receipt_time)}/{persianCalendar.GetDayOfMonth(Receipt_time)},{Receipt_time.ToString("HH:mm")}");
             sb.Append(",");
-            // ToShortTimeString follows the current culture, so this column can differ between
-            // machines.
-            sb.Append(Receipt_time.ToShortTimeString());
-            sb.Append(",");
             sb.Append(Tax.ToString());
             sb.Append(",");
             sb.Append(Total_tax.ToString());
@@ -293,8 +289,8 @@ namespace Selvaren.Model
 
         public static string GetHeaderComma()
         {
-            // Thirteen names but GetWithComma writes fourteen values, because the date part itself
-            // contains a comma.
+            // Thirteen names for GetWithComma's thirteen values: the date part itself contains a
+            // comma, date and time.
             return "num,r_num,total_price,discount,weight,items,item_from_PLU,receipt_time,receipt_time2,tax,total_tax,rfid,invoice_type";
         }
     }

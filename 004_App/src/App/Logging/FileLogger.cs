@@ -61,24 +61,28 @@ namespace App.Logging
 
 		/// <summary>
 		/// The writers are static and shared by every instance, so closing one logger closes them
-		/// for all; each writer reopens lazily on its next use.
+		/// for all; each writer reopens lazily on its next use. Closed under the same lock as the
+		/// writes.
 		/// </summary>
 		internal static void CloseAll()
 		{
-			if (FileLogger.detailWriter != null)
+			lock (FileLogger.syncRoot)
 			{
-				FileLogger.detailWriter.Close();
-				FileLogger.detailWriter = null;
-			}
-			if (FileLogger.headerWriter != null)
-			{
-				FileLogger.headerWriter.Close();
-				FileLogger.headerWriter = null;
-			}
-			if (FileLogger.generalWriter != null)
-			{
-				FileLogger.generalWriter.Close();
-				FileLogger.generalWriter = null;
+				if (FileLogger.detailWriter != null)
+				{
+					FileLogger.detailWriter.Close();
+					FileLogger.detailWriter = null;
+				}
+				if (FileLogger.headerWriter != null)
+				{
+					FileLogger.headerWriter.Close();
+					FileLogger.headerWriter = null;
+				}
+				if (FileLogger.generalWriter != null)
+				{
+					FileLogger.generalWriter.Close();
+					FileLogger.generalWriter = null;
+				}
 			}
 		}
 

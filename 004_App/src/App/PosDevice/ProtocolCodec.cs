@@ -51,7 +51,8 @@ namespace App.PosDevice
 		{
 			byte[] array = new byte[size];
 			IntPtr intPtr = Marshal.AllocHGlobal(size);
-			Marshal.StructureToPtr(structure, intPtr, true);
+			// The new buffer holds no old structure, so there is nothing to free first.
+			Marshal.StructureToPtr(structure, intPtr, false);
 			Marshal.Copy(intPtr, array, 0, size);
 			Marshal.FreeHGlobal(intPtr);
 			return array;
@@ -219,15 +220,16 @@ namespace App.PosDevice
 		}
 
 		/// <summary>
-		/// Low byte first; bytes beyond length are dropped. 300 with length 4 gives 2C 01 00 00.
+		/// Low byte first, two's complement; bytes beyond length are dropped. 300 with length 4
+		/// gives 2C 01 00 00, -2 gives FE FF FF FF.
 		/// </summary>
 		internal static byte[] IntToLittleEndianBytes(int value, int length)
 		{
 			byte[] array = new byte[length];
 			for (int i = 0; i < length; i++)
 			{
-				array[i] = (byte)(value % 256);
-				value /= 256;
+				array[i] = (byte)value;
+				value >>= 8;
 			}
 			return array;
 		}

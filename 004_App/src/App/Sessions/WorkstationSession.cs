@@ -57,9 +57,8 @@ namespace App.Sessions
 			{
 				if (this.state == BufferState.Receiving)
 				{
-					// Only the Seconds component of the interval is returned, so it wraps to 0
-					// every minute: 75 seconds after sending this reads 15.
-					return DateTime.Now.Subtract(this.sentTime).Seconds;
+					// Whole seconds since sending: 75 seconds after sending this reads 75.
+					return (int)DateTime.Now.Subtract(this.sentTime).TotalSeconds;
 				}
 				return 0;
 			}

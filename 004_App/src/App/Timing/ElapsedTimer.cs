@@ -8,8 +8,8 @@ namespace App.Timing
 		{
 			get
 			{
-				// Returns only the Seconds component, which wraps every minute (90 s reads 30).
-				return DateTime.Now.Subtract(this.startTime).Seconds;
+				// Whole seconds since Restart: 90 s reads 90.
+				return (int)DateTime.Now.Subtract(this.startTime).TotalSeconds;
 			}
 		}
 

@@ -135,18 +135,22 @@ namespace Selvaren.Net
 				{
 					NetworkManager.IsReadingInvoice = reading;
 					// Makes the poll loop skip its pass while stations are switching. The list is
-					// walked without syncRoot, so an add or remove during the switch can make the
-					// foreach throw; that exception is shown in a message box.
+					// walked under syncRoot, like the poll pass, adds and removes; an exception is
+					// shown in a message box, and the old state is kept so that a later call tries
+					// again.
 					NetworkManager.isSwitchingMode = true;
-					foreach (Workstation workstation in NetworkManager.WorkstationList)
+					lock (NetworkManager.syncRoot)
 					{
-						if (reading)
+						foreach (Workstation workstation in NetworkManager.WorkstationList)
 						{
-							workstation.StartReadingInvoice();
-						}
-						else
-						{
-							workstation.StopReadingInvoice();
+							if (reading)
+							{
+								workstation.StartReadingInvoice();
+							}
+							else
+							{
+								workstation.StopReadingInvoice();
+							}
 						}
 					}
 					NetworkManager.isSwitchingMode = false;
@@ -156,7 +160,12 @@ namespace Selvaren.Net
 			}
 			catch (Exception ex)
 			{
+				NetworkManager.IsReadingInvoice = !reading;
 				MessageBox.Show(ex.Message);
+			}
+			finally
+			{
+				NetworkManager.isSwitchingMode = false;
 			}
 		}
 

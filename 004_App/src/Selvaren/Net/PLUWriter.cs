@@ -35,12 +35,10 @@ namespace Selvaren.Net
 				{
 					return CommandResult.CanceledByUser;
 				}
-				FileStream fileStream = new FileStream(saveFileDialog.FileName, FileMode.Create);
-				BinaryWriter binaryWriter = new BinaryWriter(fileStream);
 				List<byte> buffer = new List<byte>();
 				List<netPLU> list = new List<netPLU>();
-				// The null and empty checks run after the file is created, so these returns leave
-				// an empty file with its stream open.
+				// The null and empty checks run before the file is created, so these returns leave
+				// the chosen file as it was.
 				if (pluList == null)
 				{
 					return CommandResult.NullObject;
@@ -52,12 +50,12 @@ namespace Selvaren.Net
 				foreach (var plu in pluList)
 				{
 					// Gaps in memory numbering get blank entries. Entries are assumed sorted by
-					// memory; a PLU at memory 4 after memory 1 adds blanks numbered 1 and 2.
+					// memory; a PLU at memory 4 after memory 1 adds blanks numbered 2 and 3.
 					if (plu.memory > num + 1)
 					{
 						for (int j = num; j < plu.memory - 1; j++)
 						{
-							list.Add(netPLU.BlankPLU(j));
+							list.Add(netPLU.BlankPLU(j + 1));
 						}
 					}
 					// Every exported PLU has its attribute overwritten with 78.
@@ -65,10 +63,10 @@ namespace Selvaren.Net
 					list.Add(plu);
 					num = plu.memory;
 				}
-				// Pads with blank entries up to index 35.
+				// Pads with blank entries up to index 35 (memory 35).
 				for (int j = num; j < 35; j++)
 				{
-					list.Add(netPLU.BlankPLU(j));
+					list.Add(netPLU.BlankPLU(j + 1));
 				}
 				int i = 0;
 				while (i < list.Count)
@@ -102,6 +100,8 @@ namespace Selvaren.Net
 						buffer.Add(0);
 					}
 				}
+				using FileStream fileStream = new FileStream(saveFileDialog.FileName, FileMode.Create);
+				BinaryWriter binaryWriter = new BinaryWriter(fileStream);
 				binaryWriter.Write(buffer.ToArray());
 				binaryWriter.Close();
 				fileStream.Close();

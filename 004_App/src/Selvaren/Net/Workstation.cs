@@ -39,7 +39,7 @@ namespace Selvaren.Net
 		private int m_port = -1;
 		private AutoResetEvent m_monitorSignal = new AutoResetEvent(false);
 		private AutoResetEvent m_invoiceSignal = new AutoResetEvent(false);
-		private static System.Nullable<byte> s_encryptionKey = default(System.Nullable<byte>);
+		private System.Nullable<byte> s_encryptionKey = default(System.Nullable<byte>);
 		private netReceiptHeader m_receiptHeader = new netReceiptHeader();
 		private List<netReceiptDetail> m_receiptDetails = new List<netReceiptDetail>();
 		private List<netPLU> m_receivedPLUList = new List<netPLU>();
@@ -405,6 +405,7 @@ namespace Selvaren.Net
 
 		private void StartMonitoring()
 		{
+			m_requestStop = true;
 			m_workstationMonitorTask = new Thread(new ParameterizedThreadStart(MonitorWorkstation));
 			m_workstationMonitorTask.IsBackground = true;
 			m_workstationMonitorTask.Start(m_monitorSignal);
@@ -436,7 +437,6 @@ namespace Selvaren.Net
 
 		private void MonitorWorkstation(object state)
 		{
-			m_requestStop = true;
 			while (m_requestStop)
 			{
 				CheckAvailability();
@@ -464,7 +464,7 @@ namespace Selvaren.Net
 		/// </summary>
 		public void CheckAvailability()
 		{
-			Ping ping = new Ping();
+			using Ping ping = new Ping();
 			try
 			{
 				PingReply reply = ping.Send(EffectiveIPAddress(), 1000);
@@ -723,7 +723,7 @@ namespace Selvaren.Net
 			}
 			catch (Exception ex)
 			{
-				MessageBox.Show(ex.Message);
+				ExceptionMessage = ex.Message;
 				return false;
 			}
 		}
@@ -957,6 +957,7 @@ namespace Selvaren.Net
 					m_client.Client.Shutdown(SocketShutdown.Both);
 					m_client.Client.Disconnect(true);
 				}
+				m_client.Close();
 				m_client = null;
 			}
 		}
@@ -1102,8 +1103,7 @@ namespace Selvaren.Net
 				return CommandResult.Busy;
 			}
 			string result;
-			SendCommandWithText(110, enable ? "1" : "0", out result);
-			return CommandResult.OK;
+			return SendCommandWithText(110, enable ? "1" : "0", out result);
 		}
 
 		public CommandResult SendMemoryMap(List<int> listOfMemories)
@@ -1125,8 +1125,7 @@ namespace Selvaren.Net
 				return CommandResult.Busy;
 			}
 			string result;
-			SendCommandWithText(109, string.Join(";", listOfMemories), out result);
-			return CommandResult.OK;
+			return SendCommandWithText(109, string.Join(";", listOfMemories), out result);
 		}
 
 		public CommandResult SendPLUAll(List<netPLU> pluList, out int count)
@@ -1336,8 +1335,7 @@ namespace Selvaren.Net
 			}
 			string result2;
 			byte[] bytes = System.Text.Encoding.GetEncoding(1256).GetBytes(stringBuilder.ToString());
-			SendCommandWithData(105, bytes, out result2);
-			return CommandResult.OK;
+			return SendCommandWithData(105, bytes, out result2);
 		}
 
 		public CommandResult GetWorkstationSoftwareVersion(out int version, out int build)

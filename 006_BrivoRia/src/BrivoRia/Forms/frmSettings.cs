@@ -55,6 +55,7 @@ namespace BrivoRia.Forms
             txtDBUsername.TextChanged += txtDatabaseDetails_TextChanged;
             txtDBPassword.TextChanged += txtDatabaseDetails_TextChanged;
             txtConnectionString.TextChanged += txtDatabaseDetails_TextChanged;
+            txtCommandDelay.TextChanged += txtDatabaseDetails_TextChanged;
 
             chkIsConnectionString.CheckedChanged += checkConnectionStringCheckBox_Checked;
 
@@ -92,8 +93,13 @@ namespace BrivoRia.Forms
         void checkConnectionStringCheckBox_Checked(object sender, System.EventArgs e)
         {
             IsConnectionStringType = chkIsConnectionString.Checked;
+            // Ticked, the display string becomes the connection string that is saved, so the real
+            // password takes the place of the spaces.
+            if (IsConnectionStringType && txtDBPassword.TextLength > 0)
+                txtConnectionString.Text = new SqlConnectionStringBuilder(txtConnectionString.Text) { Password = txtDBPassword.Text }.ToString();
 
             UpdateConnectionFields();
+            txtDatabaseDetails_TextChanged(sender, e);
         }
 
         void UpdateConnectionFields()
@@ -105,8 +111,9 @@ namespace BrivoRia.Forms
 
         /// <summary>
         /// Build a display-only string from the separate fields. The password is shown as spaces of
-        /// the same length, e.g. a 6-character password gives six spaces. Saving stores the
-        /// separate fields, not this text.
+        /// the same length, e.g. a 6-character password gives six spaces. Saving in field mode stores
+        /// the separate fields, not this text; ticking the connection-string box puts the real
+        /// password in.
         /// </summary>
         void CreateConnectionString()
         {
@@ -174,9 +181,9 @@ namespace BrivoRia.Forms
 
             if (btnSaveSettings.Enabled)
             {
-                // A non-numeric or empty value disables Save. It returns early because there is no
-                // number to range-check.
-                if (!int.TryParse(txtNumberOfReadings.Text, out int value))
+                // A non-numeric or empty value, here or in the command delay, disables Save. It
+                // returns early because there is no number to range-check.
+                if (!int.TryParse(txtNumberOfReadings.Text, out int value) || !short.TryParse(txtCommandDelay.Text, out _))
                 {
                     btnSaveSettings.Enabled = false;
                     return;
@@ -261,14 +268,15 @@ namespace BrivoRia.Forms
 
         bool IsApplicationInStartup()
         {
-            string tmpval = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run").GetValue("BrileVio", "").ToString();
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+            string tmpval = key.GetValue("BrileVio", "").ToString();
             // A missing value reads back as the empty default, so empty means "not in startup".
             return tmpval != string.Empty;
         }
 
         void AddApplicationToStartup()
         {
-            RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             // Store the path of the running assembly so Windows launches this executable at logon.
             key.SetValue("BrileVio", ApplicationFullName);
         }
@@ -277,7 +285,7 @@ namespace BrivoRia.Forms
         {
             try
             {
-                RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+                using RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                 // DeleteValue throws when the value is absent. The catch below treats that as
                 // already removed.
                 key.DeleteValue("BrileVio");
