@@ -112,6 +112,11 @@ namespace BrivoRia.Tests
 
                 int serial = StandIns.NewSerial();
                 StandIns.AddSale(Sale(serial));
+                // A station that throws while switching: the error shows, and the next call switches again.
+                Workstation.WorkstationStatusChangedDelegate refuse = (w, status) => throw new InvalidOperationException("refused");
+                ws.WorkstationStatusChanged += refuse;
+                Assert.Equal(new[] { "refused" }, LibraryCallTests.AnswerMessageBoxes(() => NetworkManager.ReadInvoice(true)));
+                ws.WorkstationStatusChanged -= refuse;
                 NetworkManager.ReadInvoice(true);
                 Assert.Equal(WorkstationStatus.ReadingInvoices, ws.WorkstationStatus);
                 Assert.True(StandIns.WaitFor(() => serials.Contains(serial)));
