@@ -289,8 +289,8 @@ namespace Selvaren.Model
 
         public static string GetHeaderComma()
         {
-            // Thirteen names for GetWithComma's thirteen values: the date part itself contains a
-            // comma, date and time.
+            // Thirteen names for GetWithComma's thirteen values: its date part is two of them,
+            // receipt_time (the date) and receipt_time2 (the time).
             return "num,r_num,total_price,discount,weight,items,item_from_PLU,receipt_time,receipt_time2,tax,total_tax,rfid,invoice_type";
         }
     }
