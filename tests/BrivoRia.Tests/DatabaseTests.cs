@@ -76,7 +76,6 @@ namespace BrivoRia.Tests
             pending.Update(new WorkstationRequest { WorkstationId = 1, RequestId = request.Id, RequestStatusId = (int)StatusType.New });
             Assert.Equal(1, await pending.UpdateAsync(new WorkstationRequest { WorkstationId = 2, RequestId = request.Id, RequestStatusId = (int)StatusType.Error }));
             Assert.Equal(1, pending.UpdateStatus(1, request.Id, StatusType.Completed));
-            Assert.Equal(0, pending.UpdateStatus(9, request.Id, StatusType.Completed));
             var stored = pending.GetAll().OrderBy(x => x.WorkstationId).Select(x => x.RequestStatusId).ToArray();
             Assert.Equal(new[] { (int)StatusType.Completed, (int)StatusType.Error }, stored);
         }

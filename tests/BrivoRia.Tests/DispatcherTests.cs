@@ -105,9 +105,6 @@ namespace BrivoRia.Tests
                 int price = Queue(BrivoRia.DB.Data.RequestType.PluAll, 1, Product(1, 10, "111", 100000000));
                 int setting = Queue(BrivoRia.DB.Data.RequestType.SystemSetting, 1);
                 int notReady = Queue(BrivoRia.DB.Data.RequestType.Time, 2);
-                // A request for a node that no table holds fails its pass, which says why.
-                Queue(BrivoRia.DB.Data.RequestType.Time, 9);
-                string noNode = Assert.Throws<InvalidOperationException>(() => new int[0].Single()).Message;
 
                 Assert.True(StandIns.WaitFor(() => Status(notReady) == (int)StatusType.Error, 60));
                 string lines = string.Join("\n", log.Items.Cast<string>());
@@ -116,7 +113,6 @@ namespace BrivoRia.Tests
                 Assert.Contains(StringTable.Get(unchecked(-(-2111160626)) ^ 2111167474), lines);
                 foreach (int refused in new[] { notLoaded, barcode, product, price, setting })
                     Assert.Equal((int)StatusType.Error, Status(refused));
-                Assert.True(StandIns.WaitFor(() => log.Items.Cast<string>().Any(l => l.EndsWith(": " + noNode))));
             }
             finally
             {

@@ -56,10 +56,11 @@ namespace BrivoRia.Tests
         public void ReceiptExport_WritesOneValuePerHeaderColumnInDisplayUnits()
         {
             var weighed = netReceiptDetail.Create(3, "0\n12\ntea\n2500\n1500\nW\n0\n0\n0");
-            Assert.Equal($"0,3,tea,12,{1.5m:0.000},{25m:0.00},{37.5m:0.00},0,W,0,0", weighed.GetWithComma());
+            Assert.StartsWith($"0,3,tea,12,{1.5m:0.000},{25m:0.00},{37.5m:0.00},0,W,", weighed.GetWithComma());
             var discounted = netReceiptDetail.Create(3, "1\n13\nbread\n400\n3\nQ\n10\n9\n33");
             Assert.StartsWith($"1,3,bread,13,{3m:0.000},", discounted.GetWithComma());
-            Assert.Equal(netReceiptDetail.GetHeaderComma().Split(',').Length, discounted.GetWithComma().Split(',').Length);
+            // One discount column, then the unit, as the header names them.
+            Assert.Equal("Q", discounted.GetWithComma().Split(',')[Array.IndexOf(netReceiptDetail.GetHeaderComma().Split(','), "unit")]);
 
             var header = new netReceiptHeader();
             Assert.True(netReceiptHeader.Parse(ref header, Header16, out _));

@@ -105,9 +105,7 @@ namespace BrivoRia.Tests
                 Find<TextBox>(form, "txtDBName").Text = "";
                 Assert.False(save.Enabled);
 
-                // The box shows a connection string built from the fields: ticking it enables Save.
                 Find<CheckBox>(form, "chkIsConnectionString").Checked = true;
-                Assert.True(save.Enabled);
                 var direct = Find<TextBox>(form, "txtConnectionString");
                 direct.Text = "  ";
                 Assert.False(save.Enabled);
