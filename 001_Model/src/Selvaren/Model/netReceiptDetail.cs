@@ -160,7 +160,7 @@ namespace Selvaren.Model
             sb.Append(",");
             // Unit holds the character code of 'W' or 'Q', so it is cast back to char to print the
             // letter; after a failed parse it is 0.
-            sb.Append(((char)Unit));
+            sb.Append((char)Unit);
             sb.Append(",");
             // Two tax columns, tax and tax amount, like the header.
             if (PluTax == 0)

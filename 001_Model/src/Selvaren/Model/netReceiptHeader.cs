@@ -159,16 +159,16 @@ namespace Selvaren.Model
         /// Fills an existing header in place; any conversion failure throws mid-way and leaves the
         /// header partly updated.
         /// </summary>
-        public static void Create(ref netReceiptHeader header, string user, string serial_no, string receipt_no, DateTime dateTime, string workstation_name, string wirkstation_number, string discount_supercharge, string total_amounts, string total_weight, string total_items, string total_tax, string tax, string Total_Item_from_PLU, string invoiceType, string rfid)
+        public static void Create(ref netReceiptHeader header, string user, string serial_no, string receipt_no, DateTime dateTime, string workstation_name, string workstation_number, string discount_supercharge, string total_amounts, string total_weight, string total_items, string total_tax, string tax, string total_item_from_plu, string invoiceType, string rfid)
         {
             header.User_name = user;
             header.Serial_no = Convert.ToInt32(serial_no);
             header.Receipt_no = Convert.ToInt32(receipt_no);
-            header.Receipt_time = (dateTime);
+            header.Receipt_time = dateTime;
             header.Gorfeh_name = workstation_name;
             // Parsed as Int16, so a workstation number outside -32768..32767 throws even though
             // the property is int.
-            header.Workstation_number = Convert.ToInt16(wirkstation_number);
+            header.Workstation_number = Convert.ToInt16(workstation_number);
             header.Discount_supercharge = Convert.ToInt32(discount_supercharge);
             header.Total_amounts = Convert.ToInt32(total_amounts);
             header.Total_weights = Convert.ToInt32(total_weight);
@@ -176,7 +176,7 @@ namespace Selvaren.Model
             header.Total_tax = Convert.ToInt32(total_tax);
             // Tax and item count from PLU are bytes; values above 255 throw OverflowException.
             header.Tax = Convert.ToByte(tax);
-            header.Total_item_from_plu = Convert.ToByte(Total_Item_from_PLU);
+            header.Total_item_from_plu = Convert.ToByte(total_item_from_plu);
             // Only the first character is used, as a digit offset from '0': "1" gives 1. An empty
             // string throws.
             header.Invoice_type = (byte)(invoiceType[0] - '0');
@@ -187,23 +187,23 @@ namespace Selvaren.Model
         /// Same as the overload above, but for records without an RFID field, which is set to an
         /// empty string.
         /// </summary>
-        public static void Create(ref netReceiptHeader header, string user, string serial_no, string receipt_no, DateTime dateTime, string workstation_name, string wirkstation_number, string discount_supercharge, string total_amounts, string total_weight, string total_items, string total_tax, string tax, string Total_Item_from_PLU, string invoiceType)
+        public static void Create(ref netReceiptHeader header, string user, string serial_no, string receipt_no, DateTime dateTime, string workstation_name, string workstation_number, string discount_supercharge, string total_amounts, string total_weight, string total_items, string total_tax, string tax, string total_item_from_plu, string invoiceType)
         {
             header.User_name = user;
             header.Serial_no = Convert.ToInt32(serial_no);
             header.Receipt_no = Convert.ToInt32(receipt_no);
-            header.Receipt_time = (dateTime);
+            header.Receipt_time = dateTime;
             header.Gorfeh_name = workstation_name;
-            header.Workstation_number = Convert.ToInt16(wirkstation_number);
+            header.Workstation_number = Convert.ToInt16(workstation_number);
             header.Discount_supercharge = Convert.ToInt32(discount_supercharge);
             header.Total_amounts = Convert.ToInt32(total_amounts);
             header.Total_weights = Convert.ToInt32(total_weight);
             header.Total_items = Convert.ToInt32(total_items);
             header.Total_tax = Convert.ToInt32(total_tax);
             header.Tax = Convert.ToByte(tax);
-            header.Total_item_from_plu = Convert.ToByte(Total_Item_from_PLU);
+            header.Total_item_from_plu = Convert.ToByte(total_item_from_plu);
             header.Invoice_type = (byte)(invoiceType[0] - '0');
-            header.RFID = ("");
+            header.RFID = "";
         }
         /// <summary>
         /// Add Comma "," to all fields.
