@@ -29,7 +29,7 @@ namespace Selvaren.Service.Common
         /// </summary>
         public static string ConnectionString
         {
-            // This value is separate from GlobalData1.ConnectionString; it is null until
+            // This value is separate from GlobalData.ConnectionString; it is null until
             // UpdateConnectionString runs.
             get;
             set;

@@ -18,19 +18,19 @@ namespace BrivoRia.Tests
         [Fact]
         public void GlobalDataUpdateConnectionString_DirectLoginOrTrustedAndReplacesTheMarker()
         {
-            GlobalData1.IsDirectConnectionString = true;
-            GlobalData1.DirectConnectionString = "Server=x;Password=pejv@k";
-            GlobalData1.UpdateConnectionString();
-            Assert.Equal("Server=x;Password=<password>", GlobalData1.ConnectionString);
+            GlobalData.IsDirectConnectionString = true;
+            GlobalData.DirectConnectionString = "Server=x;Password=pejv@k";
+            GlobalData.UpdateConnectionString();
+            Assert.Equal("Server=x;Password=<password>", GlobalData.ConnectionString);
 
-            GlobalData1.IsDirectConnectionString = false;
-            GlobalData1.DataServer = "s"; GlobalData1.DatabaseName = "d"; GlobalData1.UserID = "u"; GlobalData1.Password = "p";
-            GlobalData1.UpdateConnectionString();
-            Assert.Equal("Data Source=s;Initial Catalog=d;User ID=u;Password=p;Persist Security Info=True", GlobalData1.ConnectionString);
+            GlobalData.IsDirectConnectionString = false;
+            GlobalData.DataServer = "s"; GlobalData.DatabaseName = "d"; GlobalData.UserID = "u"; GlobalData.Password = "p";
+            GlobalData.UpdateConnectionString();
+            Assert.Equal("Data Source=s;Initial Catalog=d;User ID=u;Password=p;Persist Security Info=True", GlobalData.ConnectionString);
 
-            GlobalData1.UserID = ""; GlobalData1.Password = "";
-            GlobalData1.UpdateConnectionString();
-            Assert.Equal("Data Source=s;Initial Catalog=d;Trusted_Connection=True", GlobalData1.ConnectionString);
+            GlobalData.UserID = ""; GlobalData.Password = "";
+            GlobalData.UpdateConnectionString();
+            Assert.Equal("Data Source=s;Initial Catalog=d;Trusted_Connection=True", GlobalData.ConnectionString);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Selvaren.Service.Common
     /// <summary>
     /// داده های کلی در سطح برنامه را مشخص می کند
     /// </summary>
-    public static class GlobalData1
+    public static class GlobalData
     {
         /// <summary>
         /// نام سرور بانک اطلاعاتی
@@ -46,7 +46,7 @@ namespace Selvaren.Service.Common
         /// <summary>
         /// آدرس پوشه اجرای برنامه را مشخص می کند
         /// </summary>
-        public static string DirecoryPath { get; set; }
+        public static string DirectoryPath { get; set; }
 
         /// <summary>
         /// رشته اتصال مستقیم قبلی
