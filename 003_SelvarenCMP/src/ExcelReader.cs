@@ -37,7 +37,7 @@ namespace Selvaren.CMP{
                         // becomes memory 1. OpenXmlExcel stores it unchanged.
                         plu.memory = Convert.ToInt16(row["Ngăn"]) + 1;
                         plu.prod_id = Convert.ToInt32(row["Mã"]);
-                        plu.price = (Int32)(Convert.ToInt32(row["Giá bán lẻ"]));
+                        plu.price = Convert.ToInt32(row["Giá bán lẻ"]);
                         // The unit is the character code of the first character of the cell. An
                         // empty cell throws an exception and stops the import.
                         plu.unit = Convert.ToByte(row["Đơn vị"].ToString()[0]);

@@ -35,11 +35,7 @@ namespace Selvaren.CMP
             // New entries go in at the top, so the newest line is always shown first.
             Items.Insert(0, text);
         }
-        /// <summary>
-        /// This hides ListBox.Clear, so calls through a ListBox reference run the base method
-        /// instead.
-        /// </summary>
-        public new void Clear()
+        public void Clear()
         {
             Items.Clear();
         }
