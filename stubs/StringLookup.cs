@@ -9,10 +9,5 @@ namespace Selvaren.Net
         {
             return "#" + entry;
         }
-
-        internal static string mioj0Us5A8(int entry)
-        {
-            return Get(entry);
-        }
     }
 }

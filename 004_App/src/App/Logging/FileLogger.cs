@@ -21,7 +21,7 @@ namespace App.Logging
 				// The path is built once and then cached; string.Empty marks it as not yet built.
 				if (FileLogger.generalLogPath == string.Empty)
 				{
-					FileLogger.generalLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(536164752 ^ 536164626));
+					FileLogger.generalLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(536164752 ^ 536164626));
 				}
 				return FileLogger.generalLogPath;
 			}
@@ -33,7 +33,7 @@ namespace App.Logging
 			{
 				if (FileLogger.headerLogPath == string.Empty)
 				{
-					FileLogger.headerLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(1907336696 - 644578514 ^ 1262758278));
+					FileLogger.headerLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(1907336696 - 644578514 ^ 1262758278));
 				}
 				return FileLogger.headerLogPath;
 			}
@@ -45,7 +45,7 @@ namespace App.Logging
 			{
 				if (FileLogger.detailLogPath == string.Empty)
 				{
-					FileLogger.detailLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(1817583934 ^ 1817584122));
+					FileLogger.detailLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(1817583934 ^ 1817584122));
 				}
 				return FileLogger.detailLogPath;
 			}
@@ -134,13 +134,13 @@ namespace App.Logging
 							FileLogger.headerWriter = File.AppendText(FileLogger.HeaderLogPath);
 							if (!flag)
 							{
-								FileLogger.headerWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(-1905104457 ^ -1905104545), new object[]
+								FileLogger.headerWriter.WriteLine(string.Format(StringLookup.Get(-1905104457 ^ -1905104545), new object[]
 								{
-									StringLookup.mioj0Us5A8(~883889703 ^ -883889974),
-									StringLookup.mioj0Us5A8(-316534457 ^ -316534691),
-									StringLookup.mioj0Us5A8(1222185827 ^ 1222185557),
-									StringLookup.mioj0Us5A8(805363558 ^ 805363242),
-									StringLookup.mioj0Us5A8(-1989633328 ^ -1989633100)
+									StringLookup.Get(~883889703 ^ -883889974),
+									StringLookup.Get(-316534457 ^ -316534691),
+									StringLookup.Get(1222185827 ^ 1222185557),
+									StringLookup.Get(805363558 ^ 805363242),
+									StringLookup.Get(-1989633328 ^ -1989633100)
 								}));
 							}
 						}
@@ -175,17 +175,17 @@ namespace App.Logging
 						FileLogger.detailWriter = File.AppendText(FileLogger.DetailLogPath);
 						if (!flag)
 						{
-							FileLogger.detailWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(489357694 ^ 489357560), new object[]
+							FileLogger.detailWriter.WriteLine(string.Format(StringLookup.Get(489357694 ^ 489357560), new object[]
 							{
-								StringLookup.mioj0Us5A8(600582640 >> 3 ^ 75072556),
-								StringLookup.mioj0Us5A8(-1989633328 ^ -1989633078),
-								StringLookup.mioj0Us5A8(-1080372021 ^ -1080371715),
-								StringLookup.mioj0Us5A8(~-444760785 ^ 444760988),
-								StringLookup.mioj0Us5A8(907756919 ^ 907756711),
-								StringLookup.mioj0Us5A8(1302446886 << 4 ^ -635686008),
-								StringLookup.mioj0Us5A8(1388744196 ^ 1388744688),
-								StringLookup.mioj0Us5A8(unchecked(-853200062 - -312970173) ^ -540230423),
-								StringLookup.mioj0Us5A8(-1398436011 ^ -1398436495)
+								StringLookup.Get(600582640 >> 3 ^ 75072556),
+								StringLookup.Get(-1989633328 ^ -1989633078),
+								StringLookup.Get(-1080372021 ^ -1080371715),
+								StringLookup.Get(~-444760785 ^ 444760988),
+								StringLookup.Get(907756919 ^ 907756711),
+								StringLookup.Get(1302446886 << 4 ^ -635686008),
+								StringLookup.Get(1388744196 ^ 1388744688),
+								StringLookup.Get(unchecked(-853200062 - -312970173) ^ -540230423),
+								StringLookup.Get(-1398436011 ^ -1398436495)
 							}));
 						}
 					}
@@ -200,7 +200,7 @@ namespace App.Logging
 		{
 			// Combines a fixed prefix, the given name and a fixed suffix inside the Personal
 			// folder.
-			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.mioj0Us5A8(-2012312729 ^ -2012313255) + o + StringLookup.mioj0Us5A8(643855518 >> 1 ^ 321927187));
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(-2012312729 ^ -2012313255) + o + StringLookup.Get(643855518 >> 1 ^ 321927187));
 		}
 
 		internal void WriteEntry(string o, int q)
@@ -222,7 +222,7 @@ namespace App.Logging
 					}
 					// Written and flushed at once, unlike the Queue methods, which wait for a
 					// Flush call.
-					FileLogger.generalWriter.WriteLine(string.Format(StringLookup.mioj0Us5A8(1302446886 << 4 ^ -635686904), o, DateTime.Now.ToString(), q));
+					FileLogger.generalWriter.WriteLine(string.Format(StringLookup.Get(1302446886 << 4 ^ -635686904), o, DateTime.Now.ToString(), q));
 					FileLogger.generalWriter.Flush();
 				}
 				catch (Exception)
@@ -244,7 +244,7 @@ namespace App.Logging
 			object syncObject = FileLogger.syncRoot;
 			lock (syncObject)
 			{
-				this.generalEntries.Add(string.Format(StringLookup.mioj0Us5A8(1829430260 ^ 1829429660), o, DateTime.Now.ToString(), q));
+				this.generalEntries.Add(string.Format(StringLookup.Get(1829430260 ^ 1829429660), o, DateTime.Now.ToString(), q));
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace App.Logging
 			object syncObject = FileLogger.syncRoot;
 			lock (syncObject)
 			{
-				this.headerEntries.Add(string.Format(StringLookup.mioj0Us5A8(-230158563 ^ -230158347), new object[]
+				this.headerEntries.Add(string.Format(StringLookup.Get(-230158563 ^ -230158347), new object[]
 				{
 					this.LogSource,
 					DateTime.Now.ToString(),
@@ -283,7 +283,7 @@ namespace App.Logging
 					// 1.5; every other unit logs the raw value.
 					if (netReceiptDetail.Unit == 87)
 					{
-						this.detailEntries.Add(string.Format(StringLookup.mioj0Us5A8(977407728 ^ 415283249 ^ 578991171), new object[]
+						this.detailEntries.Add(string.Format(StringLookup.Get(977407728 ^ 415283249 ^ 578991171), new object[]
 						{
 							this.LogSource,
 							DateTime.Now.ToString(),
@@ -294,12 +294,12 @@ namespace App.Logging
 							(float)netReceiptDetail.Weight_quantity / 1000f,
 							netReceiptDetail.Price,
 							netReceiptDetail.Total_price,
-							StringLookup.mioj0Us5A8(unchecked(1907336696 - 644578514) ^ 1262758908)
+							StringLookup.Get(unchecked(1907336696 - 644578514) ^ 1262758908)
 						}));
 					}
 					else
 					{
-						this.detailEntries.Add(string.Format(StringLookup.mioj0Us5A8(-175015031 << 4 ^ 1494727280), new object[]
+						this.detailEntries.Add(string.Format(StringLookup.Get(-175015031 << 4 ^ 1494727280), new object[]
 						{
 							this.LogSource,
 							DateTime.Now.ToString(),
@@ -310,7 +310,7 @@ namespace App.Logging
 							netReceiptDetail.Weight_quantity,
 							netReceiptDetail.Price,
 							netReceiptDetail.Total_price,
-							StringLookup.mioj0Us5A8(1417541521 >> 4 ^ 88595531)
+							StringLookup.Get(1417541521 >> 4 ^ 88595531)
 						}));
 					}
 				}

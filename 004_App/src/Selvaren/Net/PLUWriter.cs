@@ -27,8 +27,8 @@ namespace Selvaren.Net
 			try
 			{
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
-				saveFileDialog.FileName = StringLookup.mioj0Us5A8(63218387 ^ 63218387);
-				saveFileDialog.Filter = StringLookup.mioj0Us5A8(1109343074 ^ 1109343088);
+				saveFileDialog.FileName = StringLookup.Get(63218387 ^ 63218387);
+				saveFileDialog.Filter = StringLookup.Get(1109343074 ^ 1109343088);
 				// The file is created only after the user confirms; cancelling returns
 				// CanceledByUser.
 				if (saveFileDialog.ShowDialog() != DialogResult.OK)
@@ -105,7 +105,7 @@ namespace Selvaren.Net
 				binaryWriter.Write(buffer.ToArray());
 				binaryWriter.Close();
 				fileStream.Close();
-				MessageBox.Show(string.Format(StringLookup.mioj0Us5A8(907756919 ^ 907756839), saveFileDialog.FileName));
+				MessageBox.Show(string.Format(StringLookup.Get(907756919 ^ 907756839), saveFileDialog.FileName));
 				return CommandResult.OK;
 			}
 			catch (Exception ex)
