@@ -31,21 +31,21 @@ namespace App.Sessions
 					if (this.state == BufferState.Receiving)
 					{
 						// Entering Receiving restarts the timing, clears the previous result and the
-						// response signal, and empties the receive buffer, so a new request never
+						// response signal, and empties the buffer, so a new request never
 						// sees data or a signal left from the last one. Re-assigning the same
 						// state does none of this.
 						this.sentTime = DateTime.Now;
 						this.lastResult = Selvaren.Net.CommandResult.None;
 						this.ResponseSignal.Reset();
-						this.ReceivedBytes().Clear();
+						this.Buffer().Clear();
 					}
 				}
 			}
 		}
 
-		internal List<byte> ReceivedBytes()
+		internal List<byte> Buffer()
 		{
-			return this.receivedBytes;
+			return this.buffer;
 		}
 
 		/// <summary>
@@ -102,29 +102,29 @@ namespace App.Sessions
 
 		internal WorkstationSession()
 		{
-			this.receivedBytes = new List<byte>();
+			this.buffer = new List<byte>();
 			this.ResponseSignal = new AutoResetEvent(false);
 			this.state = BufferState.CommandPending;
 			this.LastResult = Selvaren.Net.CommandResult.None;
 		}
 
-		internal void StartReceiving()
+		internal void EndCommand()
 		{
 			// Assigns the field directly, so the Receiving side effects in the State setter do not run
 			// here.
 			this.state = BufferState.Created;
-			this.ReceivedBytes().Clear();
+			this.Buffer().Clear();
 		}
 
-		internal void Reset2()
+		internal void BeginCommand()
 		{
 			this.state = BufferState.CommandPending;
-			this.ReceivedBytes().Clear();
+			this.Buffer().Clear();
 		}
 
 		/// <summary>
-		/// True only in Created or CommandPending, the two states that StartReceiving and Reset2 leave
-		/// behind.
+		/// True only in Created or CommandPending, the two states that EndCommand and BeginCommand
+		/// leave behind.
 		/// </summary>
 		internal bool IsReady
 		{
@@ -138,7 +138,7 @@ namespace App.Sessions
 
 		private DateTime sentTime;
 
-		private List<byte> receivedBytes;
+		private List<byte> buffer;
 
 		private AutoResetEvent responseSignal;
 

@@ -503,7 +503,7 @@ namespace Selvaren.Net
 		private void SetTimeout()
 		{
 			m_session.LastResult = CommandResult.Timeout;
-			m_session.StartReceiving();
+			m_session.EndCommand();
 		}
 
 		private bool VerifyChecksum(string data, char checksumChar)
@@ -582,12 +582,12 @@ namespace Selvaren.Net
 					else
 					{
 						// Append the checksum  if it's not an old command
-						if (session.ReceivedBytes().Count > 4)
+						if (session.Buffer().Count > 4)
 						{
-							session.ReceivedBytes().Add(ComputeChecksum(session.ReceivedBytes()));
+							session.Buffer().Add(ComputeChecksum(session.Buffer()));
 						}
-						session.ReceivedBytes().Add((byte)0x23);
-						session.ReceivedBytes().Add((byte)0x23);
+						session.Buffer().Add((byte)0x23);
+						session.Buffer().Add((byte)0x23);
 						if (encrypt)
 						{
 							if (m_localIPAddress == string.Empty)
@@ -595,10 +595,10 @@ namespace Selvaren.Net
 								m_localIPAddress = (m_client.Client.LocalEndPoint as System.Net.IPEndPoint).Address.ToString();
 							}
 							ComputeEncryptionKey();
-							EncryptBytes(session.ReceivedBytes());
+							EncryptBytes(session.Buffer());
 						}
 						m_client.GetStream().Flush();
-						m_client.Client.Send(session.ReceivedBytes().ToArray(), SocketFlags.None);
+						m_client.Client.Send(session.Buffer().ToArray(), SocketFlags.None);
 						result = ReceiveResult(true, out response);
 					}
 				}
@@ -761,12 +761,12 @@ namespace Selvaren.Net
 		private CommandResult SendCommandWithText(byte command, string text, out string response)
 		{
 			response = string.Empty;
-			m_session.Reset2();
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add((byte)'#');
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add(command);
-			m_session.ReceivedBytes().AddRange(System.Text.Encoding.GetEncoding(1256).GetBytes(text));
+			m_session.BeginCommand();
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add((byte)'#');
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add(command);
+			m_session.Buffer().AddRange(System.Text.Encoding.GetEncoding(1256).GetBytes(text));
 			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
@@ -774,11 +774,11 @@ namespace Selvaren.Net
 		private CommandResult SendSimpleCommand(byte command, out string response)
 		{
 			response = string.Empty;
-			m_session.Reset2();
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add((byte)'#');
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add(command);
+			m_session.BeginCommand();
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add((byte)'#');
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add(command);
 			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
@@ -786,12 +786,12 @@ namespace Selvaren.Net
 		private CommandResult SendCommandWithData(byte command, byte[] data, out string response)
 		{
 			response = string.Empty;
-			m_session.Reset2();
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add((byte)'#');
-			m_session.ReceivedBytes().Add((byte)'@');
-			m_session.ReceivedBytes().Add(command);
-			m_session.ReceivedBytes().AddRange(data);
+			m_session.BeginCommand();
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add((byte)'#');
+			m_session.Buffer().Add((byte)'@');
+			m_session.Buffer().Add(command);
+			m_session.Buffer().AddRange(data);
 			m_session.State = BufferState.CommandPending;
 			return SendCommand(m_session, true, out response);
 		}
@@ -800,13 +800,13 @@ namespace Selvaren.Net
 		{
 			response = "";
 			WorkstationSession packet = new WorkstationSession();
-			packet.ReceivedBytes().Add((byte)'@');
-			packet.ReceivedBytes().Add((byte)'#');
-			packet.ReceivedBytes().Add((byte)'@');
-			packet.ReceivedBytes().Add(command);
-			packet.ReceivedBytes().AddRange(ProtocolCodec.EncodeIntAsText(packetNumber));
-			packet.ReceivedBytes().Add((byte)10);
-			packet.ReceivedBytes().AddRange(data);
+			packet.Buffer().Add((byte)'@');
+			packet.Buffer().Add((byte)'#');
+			packet.Buffer().Add((byte)'@');
+			packet.Buffer().Add(command);
+			packet.Buffer().AddRange(ProtocolCodec.EncodeIntAsText(packetNumber));
+			packet.Buffer().Add((byte)10);
+			packet.Buffer().AddRange(data);
 			m_session.State = BufferState.CommandPending;
 			return SendCommand(packet, true, out response);
 		}
@@ -818,7 +818,7 @@ namespace Selvaren.Net
 			byte[] array = bytes;
 			foreach (byte item in array)
 			{
-				rawCommand.ReceivedBytes().Add(item);
+				rawCommand.Buffer().Add(item);
 			}
 			return SendCommand(rawCommand, true, out response);
 		}
@@ -920,7 +920,7 @@ namespace Selvaren.Net
 		private void CompleteResponse(string response)
 		{
 			m_session.UserData = response;
-			m_session.StartReceiving();
+			m_session.EndCommand();
 		}
 		private bool EnsureConnected()
 		{
@@ -1016,7 +1016,7 @@ namespace Selvaren.Net
 			{
 				return commandResult;
 			}
-			m_session.StartReceiving();
+			m_session.EndCommand();
 			if (result == String.Format("{0}", 'J'))
 			{
 				return CommandResult.OK;
@@ -1058,7 +1058,7 @@ namespace Selvaren.Net
 			{
 				return CommandResult.BadFormatDataReceived;
 			}
-			m_session.StartReceiving();
+			m_session.EndCommand();
 			return CommandResult.OK;
 		}
 
@@ -1084,7 +1084,7 @@ namespace Selvaren.Net
 			string response;
 			byte[] bytes = ProtocolCodec.SerializePluText(plu);
 			SendCommandWithData(100, bytes, out response);
-			m_session.StartReceiving();
+			m_session.EndCommand();
 			if (ProtocolCodec.IsEndOfData(response))
 			{
 				return CommandResult.OK;
