@@ -39,7 +39,7 @@ namespace Selvaren.Net
 		private int m_port = -1;
 		private AutoResetEvent m_monitorSignal = new AutoResetEvent(false);
 		private AutoResetEvent m_invoiceSignal = new AutoResetEvent(false);
-		private System.Nullable<byte> s_encryptionKey = default(System.Nullable<byte>);
+		private byte? m_encryptionKey;
 		private netReceiptHeader m_receiptHeader = new netReceiptHeader();
 		private List<netReceiptDetail> m_receiptDetails = new List<netReceiptDetail>();
 		private List<netPLU> m_receivedPLUList = new List<netPLU>();
@@ -47,7 +47,7 @@ namespace Selvaren.Net
 		private int m_lastReceiptNo = -1;
 		private WorkstationStatus m_WorkstationStatus;
 		private TcpClient m_client;
-		private bool m_requestStop;
+		private bool m_keepMonitoring;
 		private bool StartAutomaticInvoiceReadWhenAvailable;
 		private Thread m_workstationMonitorTask;
 		private string ExceptionMessage;
@@ -266,7 +266,7 @@ namespace Selvaren.Net
 		/// </summary>
 		public void Dispose()
 		{
-			m_requestStop = false;
+			m_keepMonitoring = false;
 			if (m_workstationMonitorTask != null)
 			{
 				m_workstationMonitorTask.Join();
@@ -276,7 +276,7 @@ namespace Selvaren.Net
 
 		private CommandResult Handshake()
 		{
-			var m_readBuffer = new byte[30];
+			var readBuffer = new byte[30];
 			string recvInfo = "";
 			string command = String.Format("DSEPOS{0}", 'I');
 			if (m_client == null)
@@ -289,9 +289,9 @@ namespace Selvaren.Net
 				m_localIPAddress = (m_client.Client.LocalEndPoint as System.Net.IPEndPoint).Address.ToString();
 				ComputeEncryptionKey();
 				m_client.Client.Send(System.Text.Encoding.GetEncoding(1256).GetBytes(command));
-				int bytesRead = m_client.Client.Receive(m_readBuffer);
-				DecryptBytes(m_readBuffer, bytesRead);
-				recvInfo = Encoding.GetEncoding(1256).GetString(m_readBuffer, 0, bytesRead);
+				int bytesRead = m_client.Client.Receive(readBuffer);
+				DecryptBytes(readBuffer, bytesRead);
+				recvInfo = Encoding.GetEncoding(1256).GetString(readBuffer, 0, bytesRead);
 				if (m_localIPAddress.EndsWith(recvInfo))
 				{
 					return CommandResult.OK;
@@ -388,7 +388,7 @@ namespace Selvaren.Net
 					checksum += i * (ipAddress[i] - 48);
 				}
 			}
-			s_encryptionKey = (byte)(checksum % 255);
+			m_encryptionKey = (byte)(checksum % 255);
 		}
 		private bool IsLocalAddress()
 		{
@@ -405,7 +405,7 @@ namespace Selvaren.Net
 
 		private void StartMonitoring()
 		{
-			m_requestStop = true;
+			m_keepMonitoring = true;
 			m_workstationMonitorTask = new Thread(new ParameterizedThreadStart(MonitorWorkstation));
 			m_workstationMonitorTask.IsBackground = true;
 			m_workstationMonitorTask.Start(m_monitorSignal);
@@ -421,39 +421,39 @@ namespace Selvaren.Net
 			CheckAvailability();
 			if (!readInvoice)
 			{
-				m_Ping();
+				SendKeepAlive();
 				return;
 			}
 			if (m_WorkstationStatus == WorkstationStatus.ReadingInvoices)
 			{
 				if (m_LastCommandResult == CommandResult.OK)
 				{
-					m_LastCommandResult = m_GetInvoice(false);
+					m_LastCommandResult = GetInvoice(false);
 					return;
 				}
-				m_LastCommandResult = m_GetInvoice(true);
+				m_LastCommandResult = GetInvoice(true);
 			}
 		}
 
 		private void MonitorWorkstation(object state)
 		{
-			while (m_requestStop)
+			while (m_keepMonitoring)
 			{
 				CheckAvailability();
 				if (m_WorkstationStatus == WorkstationStatus.ReadingInvoices)
 				{
 					if (m_LastCommandResult == CommandResult.OK)
 					{
-						m_LastCommandResult = m_GetInvoice(false);
+						m_LastCommandResult = GetInvoice(false);
 					}
 					else
 					{
-						m_LastCommandResult = m_GetInvoice(true);
+						m_LastCommandResult = GetInvoice(true);
 					}
 				}
 				else if (IsReady)
 				{
-					m_Ping();
+					SendKeepAlive();
 				}
 				Thread.Sleep(NetworkSettings.NetworkDelay);
 			}
@@ -508,21 +508,21 @@ namespace Selvaren.Net
 
 		private bool VerifyChecksum(string data, char checksumChar)
 		{
-			int num = 0;
+			int sum = 0;
 			byte[] array = System.Text.Encoding.GetEncoding(1256).GetBytes(data);
 			for (int i = 0; i < array.Length - 1; i++)
 			{
-				num += array[i];
+				sum += array[i];
 			}
 
-			num %= 256;
+			sum %= 256;
 
 			// Make sure the checksum is not # and 0 and CR and NL
-			if (num == 35 || num == 0 || num == 10 || num == 13)
+			if (sum == 35 || sum == 0 || sum == 10 || sum == 13)
 			{
-				num = 36;
+				sum = 36;
 			}
-			if (num == array[array.Length - 1])
+			if (sum == array[array.Length - 1])
 			{
 				return true;
 			}
@@ -543,7 +543,7 @@ namespace Selvaren.Net
 			}
 			return (byte)checksum;
 		}
-		private bool m_Ping()
+		private bool SendKeepAlive()
 		{
 			try
 			{
@@ -622,7 +622,7 @@ namespace Selvaren.Net
 			}
 			for (int i = 0; i < data.Count; i++)
 			{
-				data[i] ^= s_encryptionKey.Value;
+				data[i] ^= m_encryptionKey.Value;
 			}
 		}
 
@@ -636,7 +636,7 @@ namespace Selvaren.Net
 			{
 				return CommandResult.SendingDataFailed;
 			}
-			var m_readBuffer = new byte[1024];
+			var readBuffer = new byte[1024];
 			StringBuilder stringBuilder = new StringBuilder();
 			var waitTime = 20;
 			timer.Restart();
@@ -651,12 +651,12 @@ namespace Selvaren.Net
 						{
 							while (stream.DataAvailable)
 							{
-								var bytesRead = stream.Read(m_readBuffer, 0, 1024);
+								var bytesRead = stream.Read(readBuffer, 0, 1024);
 								if (decrypt)
 								{
-									DecryptBytes(m_readBuffer, bytesRead);
+									DecryptBytes(readBuffer, bytesRead);
 								}
-								stringBuilder.Append(System.Text.Encoding.GetEncoding(1256).GetString(m_readBuffer, 0, bytesRead));
+								stringBuilder.Append(System.Text.Encoding.GetEncoding(1256).GetString(readBuffer, 0, bytesRead));
 								if (stringBuilder.ToString().EndsWith("##"))
 								{
 
@@ -746,15 +746,15 @@ namespace Selvaren.Net
 			{
 				return false;
 			}
-			netPLU netPLU = new netPLU();
-			netPLU.memory = Convert.ToInt32(match.Groups[1].Value) + 1;
-			netPLU.prod_id = Convert.ToInt32(match.Groups[2].Value);
-			netPLU.name = match.Groups[3].Value;
-			netPLU.price = Convert.ToInt32(match.Groups[4].Value);
-			netPLU.barcode = match.Groups[5].Value;
-			netPLU.unit = (byte)match.Groups[6].Value[0];
-			netPLU.attrib = (byte)match.Groups[7].Value[0];
-			m_receivedPLUList.Add(netPLU);
+			netPLU plu = new netPLU();
+			plu.memory = Convert.ToInt32(match.Groups[1].Value) + 1;
+			plu.prod_id = Convert.ToInt32(match.Groups[2].Value);
+			plu.name = match.Groups[3].Value;
+			plu.price = Convert.ToInt32(match.Groups[4].Value);
+			plu.barcode = match.Groups[5].Value;
+			plu.unit = (byte)match.Groups[6].Value[0];
+			plu.attrib = (byte)match.Groups[7].Value[0];
+			m_receivedPLUList.Add(plu);
 			return true;
 		}
 
@@ -815,8 +815,7 @@ namespace Selvaren.Net
 		{
 			byte[] bytes = System.Text.Encoding.GetEncoding(1256).GetBytes(text);
 			WorkstationSession rawCommand = new WorkstationSession();
-			byte[] array = bytes;
-			foreach (byte item in array)
+			foreach (byte item in bytes)
 			{
 				rawCommand.Buffer().Add(item);
 			}
@@ -886,7 +885,7 @@ namespace Selvaren.Net
 			}
 			for (int i = 0; i < length; i++)
 			{
-				data[i] ^= s_encryptionKey.Value;
+				data[i] ^= m_encryptionKey.Value;
 			}
 		}
 		private void ReadPendingData()
@@ -895,7 +894,7 @@ namespace Selvaren.Net
 			{
 				return;
 			}
-			byte[] array = new byte[1024];
+			byte[] readBuffer = new byte[1024];
 			Monitor.Enter(m_commLock);
 			if (m_client.Available > 0)
 			{
@@ -904,8 +903,8 @@ namespace Selvaren.Net
 				{
 					while (stream.DataAvailable)
 					{
-						int num = stream.Read(array, 0, 1024);
-						m_pendingResponse.Append(System.Text.Encoding.GetEncoding(1256).GetString(array, 0, num));
+						int bytesRead = stream.Read(readBuffer, 0, 1024);
+						m_pendingResponse.Append(System.Text.Encoding.GetEncoding(1256).GetString(readBuffer, 0, bytesRead));
 					}
 				}
 			}
@@ -933,7 +932,7 @@ namespace Selvaren.Net
 						this.Disconnect();
 					}
 					m_client = new TcpClient();
-					m_client.Connect(EffectiveIPAddress(), (int)Port);
+					m_client.Connect(EffectiveIPAddress(), Port);
 					this.WorkstationStatus = WorkstationStatus.Ready;
 				}
 			}
@@ -1010,14 +1009,14 @@ namespace Selvaren.Net
 				return CommandResult.ExceptionError;
 			}
 			string text = "E" + message + "@" + title + "@" + duration.ToString() + "#" + close_by_key.ToString() + "$" + beep.ToString() + "&";
-			string result;
-			CommandResult commandResult = SendCommandWithData(Convert.ToByte('J'), System.Text.Encoding.GetEncoding(1256).GetBytes(text), out result);
+			string response;
+			CommandResult commandResult = SendCommandWithData(Convert.ToByte('J'), System.Text.Encoding.GetEncoding(1256).GetBytes(text), out response);
 			if (commandResult != CommandResult.OK)
 			{
 				return commandResult;
 			}
 			m_session.EndCommand();
-			if (result == String.Format("{0}", 'J'))
+			if (response == String.Format("{0}", 'J'))
 			{
 				return CommandResult.OK;
 			}
@@ -1102,8 +1101,8 @@ namespace Selvaren.Net
 			{
 				return CommandResult.Busy;
 			}
-			string result;
-			return SendCommandWithText(110, enable ? "1" : "0", out result);
+			string response;
+			return SendCommandWithText(110, enable ? "1" : "0", out response);
 		}
 
 		public CommandResult SendMemoryMap(List<int> listOfMemories)
@@ -1124,8 +1123,8 @@ namespace Selvaren.Net
 			{
 				return CommandResult.Busy;
 			}
-			string result;
-			return SendCommandWithText(109, string.Join(";", listOfMemories), out result);
+			string response;
+			return SendCommandWithText(109, string.Join(";", listOfMemories), out response);
 		}
 
 		public CommandResult SendPLUAll(List<netPLU> pluList, out int count)
@@ -1140,8 +1139,8 @@ namespace Selvaren.Net
 				return CommandResult.Busy;
 			}
 			CommandResult commandResult;
-			List<byte> list = new List<byte>();
-			List<netPLU> list2 = new List<netPLU>();
+			List<byte> pack = new List<byte>();
+			List<netPLU> slots = new List<netPLU>();
 			string response = "";
 			if (pluList == null)
 			{
@@ -1162,56 +1161,56 @@ namespace Selvaren.Net
 			{
 				for (int j = i; j < plu.memory; j++)
 				{
-					list2.Add(netPLU.BlankPLU(j));
+					slots.Add(netPLU.BlankPLU(j));
 				}
 				plu.attrib = 0x4e;
-				list2.Add(plu);
+				slots.Add(plu);
 				i = plu.memory + 1;
 			}
 			for (int k = i; k <= 35; k++)
 			{
-				list2.Add(netPLU.BlankPLU(k));
+				slots.Add(netPLU.BlankPLU(k));
 			}
 			int iteration = 0;
 			int packNumber = 0;
-			byte packIndex = (byte)'e';
-			while (iteration < list2.Count)
+			byte packCommand = (byte)'e';
+			while (iteration < slots.Count)
 			{
 				for (int l = 0; l < 5; l++)
 				{
-					byte[] collection;
-					if (iteration < list2.Count)
+					byte[] pluText;
+					if (iteration < slots.Count)
 					{
-						collection = ProtocolCodec.SerializePluText(list2[iteration]);
+						pluText = ProtocolCodec.SerializePluText(slots[iteration]);
 					}
 					else if (iteration > 34)
 					{
-						collection = ProtocolCodec.SerializePluText(netPLU.EmptyPLU());
+						pluText = ProtocolCodec.SerializePluText(netPLU.EmptyPLU());
 					}
 					else
 					{
-						collection = ProtocolCodec.SerializePluText(netPLU.BlankPLU(iteration + 1));
+						pluText = ProtocolCodec.SerializePluText(netPLU.BlankPLU(iteration + 1));
 					}
 					iteration++;
-					if (iteration == list2.Count)
+					if (iteration == slots.Count)
 					{
-						packIndex = 114;
+						packCommand = 114;
 					}
-					list.AddRange(collection);
+					pack.AddRange(pluText);
 				}
-				commandResult = SendPackedCommand(packNumber++, packIndex, list.ToArray(), out response);
+				commandResult = SendPackedCommand(packNumber++, packCommand, pack.ToArray(), out response);
 				if (commandResult == CommandResult.Timeout)
 				{
 					return commandResult;
 				}
-				list.Clear();
+				pack.Clear();
 				Thread.Sleep(100);
 			}
 			if (!ProtocolCodec.TryParseCount(response, out count))
 			{
 				return CommandResult.Failed;
 			}
-			if (count == list2.Count)
+			if (count == slots.Count)
 			{
 				return CommandResult.OK;
 			}
@@ -1298,10 +1297,10 @@ namespace Selvaren.Net
 				return CommandResult.WorkstationUnavailable;
 			}
 			PersianCalendar persianCalendar = new PersianCalendar();
-			string result;
+			string response;
 			string text = string.Format("{0:d04}{1:d02}{2:d02}{3:d02}{4:d02}", persianCalendar.GetYear(dateTime), persianCalendar.GetMonth(dateTime), persianCalendar.GetDayOfMonth(dateTime), dateTime.Hour, dateTime.Minute);
 			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
-			return SendCommandWithData(118, bytes, out result);
+			return SendCommandWithData(118, bytes, out response);
 		}
 
 		public CommandResult SendUserList(IList<netUser> userList)
@@ -1333,9 +1332,9 @@ namespace Selvaren.Net
 			{
 				stringBuilder.AppendFormat("{0}@{1}@{2}#", user.UserName, user.Password, user.Role);
 			}
-			string result2;
+			string response;
 			byte[] bytes = System.Text.Encoding.GetEncoding(1256).GetBytes(stringBuilder.ToString());
-			return SendCommandWithData(105, bytes, out result2);
+			return SendCommandWithData(105, bytes, out response);
 		}
 
 		public CommandResult GetWorkstationSoftwareVersion(out int version, out int build)
@@ -1396,13 +1395,13 @@ namespace Selvaren.Net
 					result = CommandResult.OK;
 					break;
 				}
-				netPLU netPLU = ProtocolCodec.ParsePluLine(response);
-				if (netPLU == null)
+				netPLU plu = ProtocolCodec.ParsePluLine(response);
+				if (plu == null)
 				{
 					result = CommandResult.Failed;
 					break;
 				}
-				ReceivedPLUList.Add(netPLU);
+				ReceivedPLUList.Add(plu);
 				result = SendSimpleCommand(56, out response);
 				if (result != CommandResult.OK)
 				{
@@ -1418,7 +1417,7 @@ namespace Selvaren.Net
 			return result;
 		}
 
-		private CommandResult m_GetInvoice(bool forceCheck = false)
+		private CommandResult GetInvoice(bool forceCheck = false)
 		{
 			if (this.WorkstationStatus == WorkstationStatus.Unavailable)
 			{
