@@ -92,8 +92,7 @@ namespace App.Logging
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
 				// With nothing queued the writer is never opened, and so Flush is only reached
 				// after an open.
@@ -119,8 +118,7 @@ namespace App.Logging
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
 				if (this.headerEntries.Count != 0)
 				{
@@ -130,9 +128,9 @@ namespace App.Logging
 						{
 							// Checks for the file before AppendText creates it, so the column
 							// header line is written only into a brand-new file.
-							bool flag = File.Exists(FileLogger.HeaderLogPath);
+							bool fileExisted = File.Exists(FileLogger.HeaderLogPath);
 							FileLogger.headerWriter = File.AppendText(FileLogger.HeaderLogPath);
-							if (!flag)
+							if (!fileExisted)
 							{
 								FileLogger.headerWriter.WriteLine(string.Format(StringLookup.Get(-1905104457 ^ -1905104545), new object[]
 								{
@@ -158,8 +156,7 @@ namespace App.Logging
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
 				if (this.detailEntries.Count == 0)
 				{
@@ -171,9 +168,9 @@ namespace App.Logging
 					{
 						// Same rule as the header log: the column header is written only when the
 						// file did not exist.
-						bool flag = File.Exists(FileLogger.DetailLogPath);
+						bool fileExisted = File.Exists(FileLogger.DetailLogPath);
 						FileLogger.detailWriter = File.AppendText(FileLogger.DetailLogPath);
-						if (!flag)
+						if (!fileExisted)
 						{
 							FileLogger.detailWriter.WriteLine(string.Format(StringLookup.Get(489357694 ^ 489357560), new object[]
 							{
@@ -196,21 +193,20 @@ namespace App.Logging
 			}
 		}
 
-		private string BuildLogPath(string o)
+		private string BuildLogPath(string name)
 		{
 			// Combines a fixed prefix, the given name and a fixed suffix inside the Personal
 			// folder.
-			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(-2012312729 ^ -2012313255) + o + StringLookup.Get(643855518 >> 1 ^ 321927187));
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), StringLookup.Get(-2012312729 ^ -2012313255) + name + StringLookup.Get(643855518 >> 1 ^ 321927187));
 		}
 
-		internal void WriteEntry(string o, int q)
+		internal void WriteEntry(string message, int code)
 		{
 			if (!Workstation.EnableLog)
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
 				// Write failures are swallowed, so a locked or missing log file never stops the
 				// caller.
@@ -222,7 +218,7 @@ namespace App.Logging
 					}
 					// Written and flushed at once, unlike the Queue methods, which wait for a
 					// Flush call.
-					FileLogger.generalWriter.WriteLine(string.Format(StringLookup.Get(1302446886 << 4 ^ -635686904), o, DateTime.Now.ToString(), q));
+					FileLogger.generalWriter.WriteLine(string.Format(StringLookup.Get(1302446886 << 4 ^ -635686904), message, DateTime.Now.ToString(), code));
 					FileLogger.generalWriter.Flush();
 				}
 				catch (Exception)
@@ -235,65 +231,62 @@ namespace App.Logging
 		/// Entries are stamped when queued, not when flushed; the queue is per instance while the
 		/// writer is shared.
 		/// </summary>
-		internal void QueueGeneralEntry(string o, string q)
+		internal void QueueGeneralEntry(string source, string message)
 		{
 			if (!Workstation.EnableLog)
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
-				this.generalEntries.Add(string.Format(StringLookup.Get(1829430260 ^ 1829429660), o, DateTime.Now.ToString(), q));
+				this.generalEntries.Add(string.Format(StringLookup.Get(1829430260 ^ 1829429660), source, DateTime.Now.ToString(), message));
 			}
 		}
 
-		internal void QueueReceiptHeader(netReceiptHeader o)
+		internal void QueueReceiptHeader(netReceiptHeader header)
 		{
 			if (!Workstation.EnableLog)
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
 				this.headerEntries.Add(string.Format(StringLookup.Get(-230158563 ^ -230158347), new object[]
 				{
 					this.LogSource,
 					DateTime.Now.ToString(),
-					o.Serial_no,
-					o.Receipt_no,
-					o.Receipt_time.ToString()
+					header.Serial_no,
+					header.Receipt_no,
+					header.Receipt_time.ToString()
 				}));
 			}
 		}
 
-		internal void QueueReceiptDetails(List<netReceiptDetail> o)
+		internal void QueueReceiptDetails(List<netReceiptDetail> details)
 		{
 			if (!Workstation.EnableLog)
 			{
 				return;
 			}
-			object syncObject = FileLogger.syncRoot;
-			lock (syncObject)
+			lock (FileLogger.syncRoot)
 			{
-				foreach (netReceiptDetail netReceiptDetail in o)
+				foreach (netReceiptDetail detail in details)
 				{
 					// For unit 87 the quantity is logged divided by 1000, so 1500 is written as
 					// 1.5; every other unit logs the raw value.
-					if (netReceiptDetail.Unit == 87)
+					if (detail.Unit == 87)
 					{
 						this.detailEntries.Add(string.Format(StringLookup.Get(977407728 ^ 415283249 ^ 578991171), new object[]
 						{
 							this.LogSource,
 							DateTime.Now.ToString(),
-							netReceiptDetail.Serial_no,
-							netReceiptDetail.Receipt_no,
-							netReceiptDetail.Product_id,
-							netReceiptDetail.Name,
-							(float)netReceiptDetail.Weight_quantity / 1000f,
-							netReceiptDetail.Price,
-							netReceiptDetail.Total_price,
+							detail.Serial_no,
+							detail.Receipt_no,
+							detail.Product_id,
+							detail.Name,
+							(float)detail.Weight_quantity / 1000f,
+							detail.Price,
+							detail.Total_price,
 							StringLookup.Get(unchecked(1907336696 - 644578514) ^ 1262758908)
 						}));
 					}
@@ -303,13 +296,13 @@ namespace App.Logging
 						{
 							this.LogSource,
 							DateTime.Now.ToString(),
-							netReceiptDetail.Serial_no,
-							netReceiptDetail.Receipt_no,
-							netReceiptDetail.Product_id,
-							netReceiptDetail.Name,
-							netReceiptDetail.Weight_quantity,
-							netReceiptDetail.Price,
-							netReceiptDetail.Total_price,
+							detail.Serial_no,
+							detail.Receipt_no,
+							detail.Product_id,
+							detail.Name,
+							detail.Weight_quantity,
+							detail.Price,
+							detail.Total_price,
 							StringLookup.Get(1417541521 >> 4 ^ 88595531)
 						}));
 					}

@@ -128,7 +128,7 @@ namespace App.PosDevice
 			bytes = reader.ReadBytes(4);
 			// Only the low three bytes of the 4-byte little-endian port are used, e.g.
 			// 0x50,0x1F,0,0 gives 8016.
-			setting._port = (int)(bytes[0] + bytes[1] * 256 + bytes[2] * 65536);
+			setting._port = bytes[0] + bytes[1] * 256 + bytes[2] * 65536;
 			bytes = reader.ReadBytes(20);
 			setting._ssid = Encoding.ASCII.GetString(bytes, 0, bytes.Length);
 			bytes = reader.ReadBytes(16);
@@ -175,7 +175,7 @@ namespace App.PosDevice
 		}
 
 		/// <summary>
-		/// Any conversion failure, such as unit or tax above 255, returns null instead of throwing.
+		/// Any failure, such as a missing name, returns null instead of throwing.
 		/// </summary>
 		internal static byte[] SerializePlu(netPLU plu)
 		{
@@ -191,13 +191,13 @@ namespace App.PosDevice
 				List<byte> list = new List<byte>();
 				list.AddRange(IntToLittleEndianBytes(plu.memory - 1, 4));
 				list.AddRange(IntToLittleEndianBytes(plu.prod_id, 4));
-				list.AddRange(IntToLittleEndianBytes(Convert.ToInt32(plu.price), 4));
-				list.AddRange(IntToLittleEndianBytes(Convert.ToInt32(plu.discount), 4));
+				list.AddRange(IntToLittleEndianBytes(plu.price, 4));
+				list.AddRange(IntToLittleEndianBytes(plu.discount, 4));
 				list.AddRange(ToFixedLengthBytes(plu.name, 30));
 				list.AddRange(ToFixedLengthBytes(plu.barcode, Workstation.BarcodeLength + 1));
-				list.Add(Convert.ToByte(plu.unit));
+				list.Add(plu.unit);
 				list.Add(plu.attrib);
-				list.Add(Convert.ToByte(plu.tax));
+				list.Add(plu.tax);
 				list.Add(Convert.ToByte(plu.change_price));
 				// Three 4-byte fields are always sent as zero.
 				list.AddRange(IntToLittleEndianBytes(0, 4));
@@ -206,7 +206,7 @@ namespace App.PosDevice
 				list.AddRange(IntToLittleEndianBytes(plu.purchase_price, 4));
 				list.AddRange(IntToLittleEndianBytes(plu.stock, 4));
 				list.AddRange(IntToLittleEndianBytes(plu.point_order, 4));
-				list.Add(Convert.ToByte(plu.reserve));
+				list.Add(plu.reserve);
 				list.Add(0);
 				list.Add(0);
 				list.Add(0);
@@ -303,7 +303,7 @@ namespace App.PosDevice
 			// Parsed records always get attribute 78 regardless of the device line.
 			plu.attrib = 78;
 			plu.barcode = match.Groups[StringLookup.Get(-2012312729 ^ -2012312305)].Value;
-			plu.change_price = ((match.Groups[StringLookup.Get(-1149352616 ^ 745347583 ^ -1760339235)].Value == StringLookup.Get(1567724692 ^ 1567723544)) ? true : false);
+			plu.change_price = (match.Groups[StringLookup.Get(-1149352616 ^ 745347583 ^ -1760339235)].Value == StringLookup.Get(1567724692 ^ 1567723544));
 			plu.discount = Convert.ToInt32(match.Groups[StringLookup.Get(-639704251 ^ -639703597)].Value);
 			plu.name = match.Groups[StringLookup.Get(312541052 ^ 312540370)].Value;
 			// Adds back the 1 subtracted when sending, so memory is 1-based on this side.

@@ -47,9 +47,9 @@ namespace App.PosValidation
 					return CommandResult.ExceptionError;
 				}
 			}
-			foreach (string text2 in setting.HeaderTitle)
+			foreach (string text in setting.HeaderTitle)
 			{
-				if (text2.Length >= 32)
+				if (text.Length >= 32)
 				{
 					message = StringLookup.Get(unchecked(-(1583829831)) ^ -1583831531) + 31.ToString();
 					return CommandResult.ExceptionError;

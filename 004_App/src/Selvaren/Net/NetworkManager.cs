@@ -91,15 +91,14 @@ namespace Selvaren.Net
 
 		public static CommandResult AddWorkstation(string ip, int port, out Workstation workstation)
 		{
-			Workstation workstation2 = new Workstation();
+			Workstation newWorkstation = new Workstation();
 			// Set as soon as any workstation is added, whether or not it starts.
 			NetworkManager.SmallNetwork = true;
-			CommandResult commandResult = workstation2.Start(ip, port, false);
+			CommandResult commandResult = newWorkstation.Start(ip, port, false);
 			if (commandResult == CommandResult.OK)
 			{
-				workstation = workstation2;
-				object obj = NetworkManager.syncRoot;
-				lock (obj)
+				workstation = newWorkstation;
+				lock (NetworkManager.syncRoot)
 				{
 					NetworkManager.WorkstationList.Add(workstation);
 				}
@@ -108,8 +107,7 @@ namespace Selvaren.Net
 			{
 				// A workstation that fails to start is disposed here and never reaches the list;
 				// the out parameter is null in that case.
-				workstation2.Dispose();
-				workstation2 = null;
+				newWorkstation.Dispose();
 				workstation = null;
 			}
 			return commandResult;
@@ -178,8 +176,7 @@ namespace Selvaren.Net
 				// still sleeps and tries again.
 				if (!NetworkManager.isSwitchingMode)
 				{
-					object obj = NetworkManager.syncRoot;
-					lock (obj)
+					lock (NetworkManager.syncRoot)
 					{
 						foreach (Workstation workstation in NetworkManager.WorkstationList)
 						{
@@ -223,9 +220,8 @@ namespace Selvaren.Net
 			{
 				NetworkManager.WorkstationList.Remove(ws);
 			}
-			// Disposed after leaving the lock; the assignment to ws affects only the local copy.
+			// Disposed after leaving the lock.
 			ws.Dispose();
-			ws = null;
 		}
 
 		private static Thread pollThread;

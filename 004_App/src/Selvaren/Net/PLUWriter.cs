@@ -23,7 +23,7 @@ namespace Selvaren.Net
 
 		public static CommandResult WriteBinary(List<netPLU> pluList)
 		{
-			int num = 0;
+			int lastMemory = 0;
 			try
 			{
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
@@ -51,9 +51,9 @@ namespace Selvaren.Net
 				{
 					// Gaps in memory numbering get blank entries. Entries are assumed sorted by
 					// memory; a PLU at memory 4 after memory 1 adds blanks numbered 2 and 3.
-					if (plu.memory > num + 1)
+					if (plu.memory > lastMemory + 1)
 					{
-						for (int j = num; j < plu.memory - 1; j++)
+						for (int j = lastMemory; j < plu.memory - 1; j++)
 						{
 							list.Add(netPLU.BlankPLU(j + 1));
 						}
@@ -61,10 +61,10 @@ namespace Selvaren.Net
 					// Every exported PLU has its attribute overwritten with 78.
 					plu.attrib = 78;
 					list.Add(plu);
-					num = plu.memory;
+					lastMemory = plu.memory;
 				}
 				// Pads with blank entries up to index 35 (memory 35).
-				for (int j = num; j < 35; j++)
+				for (int j = lastMemory; j < 35; j++)
 				{
 					list.Add(netPLU.BlankPLU(j + 1));
 				}
@@ -118,13 +118,13 @@ namespace Selvaren.Net
 		/// <summary>
 		/// Orders PLUs by ascending memory.
 		/// </summary>
-		private static int ComparePluByMemory(netPLU o, netPLU q)
+		private static int ComparePluByMemory(netPLU first, netPLU second)
 		{
-			if (o.memory == q.memory)
+			if (first.memory == second.memory)
 			{
 				return 0;
 			}
-			if (o.memory >= q.memory)
+			if (first.memory >= second.memory)
 			{
 				return 1;
 			}
