@@ -10,16 +10,16 @@ namespace BrivoRia.DB.Classes
         /// </summary>
         public static void CopyTo<K,T>(K source, T target)
         {
-            PropertyInfo[] sourcePros = typeof(K).GetProperties();
-            PropertyInfo[] targetPros = typeof(T).GetProperties();
-            foreach (var item in sourcePros)
+            PropertyInfo[] sourceProperties = typeof(K).GetProperties();
+            PropertyInfo[] targetProperties = typeof(T).GetProperties();
+            foreach (var sourceProperty in sourceProperties)
             {
-                foreach (var item1 in targetPros)
+                foreach (var targetProperty in targetProperties)
                 {
                     // Names are compared case-sensitively with ==.
-                    if (item1.Name == item.Name)
+                    if (targetProperty.Name == sourceProperty.Name)
                     {
-                        item1.SetValue(target, item.GetValue(source));
+                        targetProperty.SetValue(target, sourceProperty.GetValue(source));
                     }
                 }
             }

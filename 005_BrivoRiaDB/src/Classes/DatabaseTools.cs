@@ -29,7 +29,7 @@ namespace BrivoRia.DB.Classes
             // call must come first.
             migration.Up();
             List<string> sqls = GetSql(context, migration);
-            await ExcuteSqlAsync(context, sqls);
+            await ExecuteSqlAsync(context, sqls);
         }
         public static async Task DropAsync<K, T>()
             where K : DbContext
@@ -42,29 +42,29 @@ namespace BrivoRia.DB.Classes
             {
                 migration.Down();
                 List<string> sqls = GetSql(context, migration);
-                await ExcuteSqlAsync(context, sqls);
+                await ExecuteSqlAsync(context, sqls);
             }
         }
 
-        private static async Task ExcuteSqlAsync(DbContext o, List<string> list)
+        private static async Task ExecuteSqlAsync(DbContext context, List<string> list)
         {
             // Statements run in generated order, one command each; the first failure stops the
             // loop and later statements are not run.
             foreach (var item in list)
             {
-                await ExecuteSql(o, item);
+                await ExecuteSql(context, item);
             }
         }
 
         /// <summary>
         /// انجام عملیات روی پایگاه داده
         /// </summary>
-        private static async Task ExecuteSql(DbContext o, string sql)
+        private static async Task ExecuteSql(DbContext context, string sql)
         {
             // Any exception is rethrown unchanged, so callers see the original error.
             try
             {
-                await o.Database.ExecuteSqlCommandAsync(sql);
+                await context.Database.ExecuteSqlCommandAsync(sql);
             }
             catch (Exception)
             {
@@ -76,7 +76,7 @@ namespace BrivoRia.DB.Classes
         /// Returns an empty list when the migration type exposes no non-public "Operations"
         /// property.
         /// </summary>
-        private static List<string> GetSql(DbContext o, DbMigration migration)
+        private static List<string> GetSql(DbContext context, DbMigration migration)
         {
             List<string> list = new List<string>();
             //reflection to get access to the protected Operations property

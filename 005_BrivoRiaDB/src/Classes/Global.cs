@@ -7,16 +7,16 @@ namespace BrivoRia.DB.Classes
         /// Null until the ConnectionString setter is called; the getter returns whatever value was
         /// last set.
         /// </summary>
-        private static string ConnUS = null;
+        private static string connectionString = null;
         public static string ConnectionString
         {
             get
             {
-                return ConnUS;
+                return connectionString;
             }
             set
             {
-                ConnUS = value;
+                connectionString = value;
             }
         }
         #endregion

@@ -62,7 +62,7 @@ namespace BrivoRia.DB.EF {
 
       modelBuilder.Entity<RequestStatus>()
           .HasMany(e => e.WorkstationRequests)
-          .WithRequired(e => e.RequestStatu)
+          .WithRequired(e => e.RequestStatus)
           .HasForeignKey(e => e.RequestStatusId)
           .WillCascadeOnDelete(false);
 

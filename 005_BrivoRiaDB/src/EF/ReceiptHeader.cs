@@ -53,18 +53,17 @@ namespace BrivoRia.DB.EF
         /// The workstation address is passed in separately rather than read from the header; it is
         /// required and limited to 15 characters, enough for a dotted IPv4 address.
         /// </summary>
-        public ReceiptHeader(string iPAddress, Selvaren.Model.netReceiptHeader header)
+        public ReceiptHeader(string ipAddress, Selvaren.Model.netReceiptHeader header)
              : this()
         {
-            Workstation_ip = iPAddress;
+            Workstation_ip = ipAddress;
             // Workstation_number is cast to byte, so values above 255 wrap around under the
             // default unchecked cast.
             Workstation_number = (byte)header.Workstation_number;
             User_name = header.User_name;
             Total_weights = header.Total_weights;
             Total_tax = header.Total_tax;
-            // Total_item_from_plu is cast to int before it is stored.
-            Total_item_from_plu = (int)header.Total_item_from_plu;
+            Total_item_from_plu = header.Total_item_from_plu;
             Total_items = header.Total_items;
             Total_amounts = header.Total_amounts;
             Tax = header.Tax;

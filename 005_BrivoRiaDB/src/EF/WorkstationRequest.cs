@@ -26,7 +26,7 @@ namespace BrivoRia.DB.EF
         // RequestStatusId: کلید خارجی به جدول RequestStatus
         public int RequestStatusId { get; set; }
         // کلید خارجی به جدول RequestStatus
-        public virtual RequestStatus RequestStatu { get; set; }
+        public virtual RequestStatus RequestStatus { get; set; }
 
         // کلید خارجی به جدول WorkstationNode
         public virtual WorkstationNode WorkstationNode { get; set; }

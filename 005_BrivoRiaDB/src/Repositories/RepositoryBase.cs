@@ -108,13 +108,13 @@ namespace BrivoRia.DB.Repositories
         /// Filters in the database and materializes the rows before the context is disposed;
         /// returns null on failure.
         /// </summary>
-        public IEnumerable<T> GetAll(Expression<Func<T, bool>> predict)
+        public IEnumerable<T> GetAll(Expression<Func<T, bool>> predicate)
         {
             try
             {
                 using (BrivoRiaEntities context = new BrivoRiaEntities())
                 {
-                    return context.Set<T>().Where(predict).ToList();
+                    return context.Set<T>().Where(predicate).ToList();
                 }
             }
             catch (Exception exp)

@@ -2,7 +2,7 @@ using BrivoRia.DB.EF;
 using System.Collections.Generic;
 using System.Data.Entity.Migrations;
 
-namespace Migrations2
+namespace BrivoRia.DB.Migrations
 {
     internal sealed class SeedConfiguration : DbMigrationsConfiguration<BrivoRiaEntities>
     {
