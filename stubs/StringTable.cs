@@ -10,10 +10,5 @@ namespace ResourceStrings
         {
             return "#" + entry;
         }
-
-        internal static string BjIkRjCZaB(int entry)
-        {
-            return Get(entry);
-        }
     }
 }

@@ -62,8 +62,8 @@ namespace BrivoRia.Tests
             Assert.Equal(250, SettingsStore.DelayBetweenCommands);
             Assert.Equal("Data Source=127.0.0.1,1433;Initial Catalog=Settings;User ID=brivo;Password=brivo", BrivoRia.DB.Classes.Global.ConnectionString);
             // The registry holds the password encrypted, not as text.
-            using (var key = Registry.CurrentUser.OpenSubKey(ResourceStrings.StringTable.BjIkRjCZaB(577937823 ^ 577944905)))
-                Assert.IsType<byte[]>(key.GetValue(ResourceStrings.StringTable.BjIkRjCZaB(1121469640 ^ 1121474306)));
+            using (var key = Registry.CurrentUser.OpenSubKey(ResourceStrings.StringTable.Get(577937823 ^ 577944905)))
+                Assert.IsType<byte[]>(key.GetValue(ResourceStrings.StringTable.Get(1121469640 ^ 1121474306)));
             Assert.NotEmpty(Registry.CurrentUser.OpenSubKey(RunKey).GetValue("BrileVio", "").ToString());
 
             using (var form = OpenSettings())

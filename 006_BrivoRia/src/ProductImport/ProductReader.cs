@@ -44,14 +44,14 @@ namespace ProductImport
                     // Every imported product gets attribute 'N' whatever the file says.
                     product.attrib = (byte)'N';
                     // Compared after lower-casing, so the match ignores case.
-                    product.change_price = columns[9].ToLower().Equals(StringTable.BjIkRjCZaB(687520885 ^ 687517877)) ? true : false;
+                    product.change_price = columns[9].ToLower().Equals(StringTable.Get(687520885 ^ 687517877)) ? true : false;
                     // The unit column is matched case-sensitively; any value other than the two
                     // recognized ones becomes 'A'.
-                    if (columns[10] == StringTable.BjIkRjCZaB(1079360118 ^ 1079359162))
+                    if (columns[10] == StringTable.Get(1079360118 ^ 1079359162))
                     {
                         product.unit = (byte)'W';
                     }
-                    else if (columns[10] == StringTable.BjIkRjCZaB(unchecked(-(132719627)) ^ -132725439))
+                    else if (columns[10] == StringTable.Get(unchecked(-(132719627)) ^ -132725439))
                     {
                         product.unit = (byte)'Q';
                     }

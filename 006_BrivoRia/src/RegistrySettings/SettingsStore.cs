@@ -80,7 +80,7 @@ namespace RegistrySettings
         /// </summary>
         static SettingsStore()
         {
-            Key = (Registry.CurrentUser.CreateSubKey(StringTable.BjIkRjCZaB(577937823 ^ 577944905)));
+            Key = (Registry.CurrentUser.CreateSubKey(StringTable.Get(577937823 ^ 577944905)));
         }
         internal static void SaveProductCache(List<netPLU> products)
         {
@@ -88,7 +88,7 @@ namespace RegistrySettings
             // argument means a missing value is not an error.
             if (products.Count == 0)
             {
-                Key.DeleteValue(StringTable.BjIkRjCZaB(1292368831 ^ 1292363453), false);
+                Key.DeleteValue(StringTable.Get(1292368831 ^ 1292363453), false);
                 return;
             }
             var serializer = new XmlSerializer(typeof(List<netPLU>));
@@ -97,7 +97,7 @@ namespace RegistrySettings
                 serializer.Serialize(stream, products);
                 // The product list is stored as the raw UTF-8 bytes of its XML form in a binary
                 // registry value.
-                Key.SetValue(StringTable.BjIkRjCZaB(764934122 ^ -1956250950 << 2), stream.ToArray(), RegistryValueKind.Binary);
+                Key.SetValue(StringTable.Get(764934122 ^ -1956250950 << 2), stream.ToArray(), RegistryValueKind.Binary);
             }
         }
         /// <summary>
@@ -109,7 +109,7 @@ namespace RegistrySettings
             var serializer = new XmlSerializer(typeof(List<netPLU>));
             using (var stream = new System.IO.MemoryStream())
             {
-                var data = Key.GetValue(StringTable.BjIkRjCZaB(unchecked(-1782378195 - 15324535) ^ -1797708108), null) as byte[];
+                var data = Key.GetValue(StringTable.Get(unchecked(-1782378195 - 15324535) ^ -1797708108), null) as byte[];
                 if (data == null)
                 {
                     return null;
@@ -148,17 +148,17 @@ namespace RegistrySettings
                 // flag, 10 for the invoice delay and 300 for the command delay.
                 // The password is kept encrypted for the current user (DPAPI); a value saved as
                 // plain text before reads as it is.
-                object storedPassword = Key.GetValue(StringTable.BjIkRjCZaB(892445928 << 1 ^ 1784896026), "");
+                object storedPassword = Key.GetValue(StringTable.Get(892445928 << 1 ^ 1784896026), "");
                 Password = storedPassword is byte[] protectedPassword ? Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPassword, null, DataProtectionScope.CurrentUser)) : storedPassword.ToString();
-                DatabaseServer = Key.GetValue(StringTable.BjIkRjCZaB(1224566974 >> 3 ^ 153071619), StringTable.BjIkRjCZaB(~880713327 ^ -880706396)).ToString();
-                DatabaseName = Key.GetValue(StringTable.BjIkRjCZaB(-1512734905 ^ -1512742275), StringTable.BjIkRjCZaB(-1764056263 ^ -1764049297)).ToString();
-                UserId = Key.GetValue(StringTable.BjIkRjCZaB(320259462 ^ 320264434), "").ToString();
-                IsDirectConnectionString = Convert.ToBoolean(Key.GetValue(StringTable.BjIkRjCZaB(20066927 ^ 20066283), false));
-                DirectConnectionString = Key.GetValue(StringTable.BjIkRjCZaB(unchecked(-1614593158 - -1202860302) ^ -411735760), "").ToString();
+                DatabaseServer = Key.GetValue(StringTable.Get(1224566974 >> 3 ^ 153071619), StringTable.Get(~880713327 ^ -880706396)).ToString();
+                DatabaseName = Key.GetValue(StringTable.Get(-1512734905 ^ -1512742275), StringTable.Get(-1764056263 ^ -1764049297)).ToString();
+                UserId = Key.GetValue(StringTable.Get(320259462 ^ 320264434), "").ToString();
+                IsDirectConnectionString = Convert.ToBoolean(Key.GetValue(StringTable.Get(20066927 ^ 20066283), false));
+                DirectConnectionString = Key.GetValue(StringTable.Get(unchecked(-1614593158 - -1202860302) ^ -411735760), "").ToString();
                 // Convert.ToInt32 throws on a non-numeric stored value, which lands in the catch
                 // and makes the whole load report false.
-                ReadingInvoiceDelay = Convert.ToInt32(Key.GetValue(StringTable.BjIkRjCZaB(779031109 ^ 779030445), 10));
-                DelayBetweenCommands = Convert.ToInt32(Key.GetValue(StringTable.BjIkRjCZaB(1745862608 ^ 1745854914), 300));
+                ReadingInvoiceDelay = Convert.ToInt32(Key.GetValue(StringTable.Get(779031109 ^ 779030445), 10));
+                DelayBetweenCommands = Convert.ToInt32(Key.GetValue(StringTable.Get(1745862608 ^ 1745854914), 300));
                 UpdateConnectionString();
                 return true;
             }
@@ -209,16 +209,16 @@ namespace RegistrySettings
             try
             {
                 // The password is written encrypted for the current user (DPAPI).
-                Key.SetValue(StringTable.BjIkRjCZaB(1121469640 ^ 1121474306), ProtectedData.Protect(Encoding.UTF8.GetBytes(Password), null, DataProtectionScope.CurrentUser), RegistryValueKind.Binary);
-                Key.SetValue(StringTable.BjIkRjCZaB(-1515457098 >> 3 ^ -189439070), DatabaseServer);
-                Key.SetValue(StringTable.BjIkRjCZaB(-247513539 ^ -247520505), DatabaseName);
-                Key.SetValue(StringTable.BjIkRjCZaB(346774632 ^ -1514651958 + 1861419602), UserId);
+                Key.SetValue(StringTable.Get(1121469640 ^ 1121474306), ProtectedData.Protect(Encoding.UTF8.GetBytes(Password), null, DataProtectionScope.CurrentUser), RegistryValueKind.Binary);
+                Key.SetValue(StringTable.Get(-1515457098 >> 3 ^ -189439070), DatabaseServer);
+                Key.SetValue(StringTable.Get(-247513539 ^ -247520505), DatabaseName);
+                Key.SetValue(StringTable.Get(346774632 ^ -1514651958 + 1861419602), UserId);
                 // The flag and the two delays are passed as object; bool is stored through its
                 // string form, which Convert.ToBoolean reads back when loading.
-                Key.SetValue(StringTable.BjIkRjCZaB(-1978229395 ^ -1369392075 ^ 611728604), IsDirectConnectionString);
-                Key.SetValue(StringTable.BjIkRjCZaB(-1122182714 ^ -1122188162), DirectConnectionString);
-                Key.SetValue(StringTable.BjIkRjCZaB(~-1375389785 ^ 1375393200), ReadingInvoiceDelay);
-                Key.SetValue(StringTable.BjIkRjCZaB(-1609897136 ^ -1609894590), DelayBetweenCommands);
+                Key.SetValue(StringTable.Get(-1978229395 ^ -1369392075 ^ 611728604), IsDirectConnectionString);
+                Key.SetValue(StringTable.Get(-1122182714 ^ -1122188162), DirectConnectionString);
+                Key.SetValue(StringTable.Get(~-1375389785 ^ 1375393200), ReadingInvoiceDelay);
+                Key.SetValue(StringTable.Get(-1609897136 ^ -1609894590), DelayBetweenCommands);
                 UpdateConnectionString();
                 return true;
             }

@@ -21,7 +21,7 @@ namespace BrivoRia.Class
             // caller should exit.
             if (!createdNew)
             {
-                System.Windows.Forms.MessageBox.Show(StringTable.BjIkRjCZaB(1633171692 ^ 1633167058), StringTable.BjIkRjCZaB(2111160626 ^ 2111168446), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                System.Windows.Forms.MessageBox.Show(StringTable.Get(1633171692 ^ 1633167058), StringTable.Get(2111160626 ^ 2111168446), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                 return false;
             }
             return true;
