@@ -18,19 +18,19 @@ namespace WorkstationFileSync
 
 		private event FileDropWatcher.MessageCallback MessageReceived;
 
-		public void AddMessageHandler(FileDropWatcher.MessageCallback a)
+		public void AddMessageHandler(FileDropWatcher.MessageCallback handler)
 		{
-			this.MessageReceived += a;
+			this.MessageReceived += handler;
 		}
 
-		public void RemoveMessageHandler(FileDropWatcher.MessageCallback a)
+		public void RemoveMessageHandler(FileDropWatcher.MessageCallback handler)
 		{
-			this.MessageReceived -= a;
+			this.MessageReceived -= handler;
 		}
 
-		public FileDropWatcher(string a)
+		public FileDropWatcher(string folderPath)
 		{
-			this.folderPath = a;
+			this.folderPath = folderPath;
 			// The event is attached before Path is set. The directory is created first because
 			// setting Path to a missing folder throws.
 			this.watcher.Created += this.OnFileCreated;
@@ -51,49 +51,49 @@ namespace WorkstationFileSync
 			this.watcher.EnableRaisingEvents = false;
 		}
 
-		private void OnFileCreated(object a, FileSystemEventArgs b)
+		private void OnFileCreated(object sender, FileSystemEventArgs e)
 		{
 			// The path is lowercased, so all later work uses the lowercased path. Suffix checks
 			// are case-insensitive.
-			string text = b.FullPath.ToLower();
+			string path = e.FullPath.ToLower();
 			// This check has no return, but it cannot overlap with the suffixes below.
-			if (text.EndsWith("pl.txt"))
+			if (path.EndsWith("pl.txt"))
 			{
-				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessPluAllFile), text);
+				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessPluAllFile), path);
 			}
-			if (text.EndsWith("plu.txt"))
+			if (path.EndsWith("plu.txt"))
 			{
-				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessPluSingleFile), text);
+				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessPluSingleFile), path);
 				return;
 			}
-			if (text.EndsWith("chk.txt"))
+			if (path.EndsWith("chk.txt"))
 			{
-				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessCheckFile), text);
+				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessCheckFile), path);
 				return;
 			}
-			if (text.EndsWith("users.txt"))
+			if (path.EndsWith("users.txt"))
 			{
-				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessUsersFile), text);
+				ThreadPool.QueueUserWorkItem(new WaitCallback(this.ProcessUsersFile), path);
 			}
 		}
 
-		private void ProcessUsersFile(object a)
+		private void ProcessUsersFile(object state)
 		{
 			try
 			{
-				string text = a.ToString();
-				string text2 = this.ReadFile(text);
-				string[] array = this.ParseChannels(text2);
-				if (array.Count<string>() > 0)
+				string path = state.ToString();
+				string content = this.ReadFile(path);
+				string[] channels = this.ParseChannels(content);
+				if (channels.Count<string>() > 0)
 				{
-					netUser[] array2 = this.ParseUsers(text2);
+					netUser[] users = this.ParseUsers(content);
 					// The file is deleted only after a channel section was found and the records
 					// parsed. A file with no channel lines stays in the folder. A parse error
 					// throws before this line, so that file stays too.
-					this.DeleteFile(text);
-					if (array2.Count<netUser>() > 0)
+					this.DeleteFile(path);
+					if (users.Count<netUser>() > 0)
 					{
-						this.SendUserList(array, array2);
+						this.SendUserList(channels, users);
 					}
 				}
 			}
@@ -103,16 +103,16 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void ProcessCheckFile(object a)
+		private void ProcessCheckFile(object state)
 		{
 			try
 			{
-				string text = a.ToString();
-				string[] array = this.ParseChannels(this.ReadFile(text));
-				if (array.Count<string>() > 0)
+				string path = state.ToString();
+				string[] channels = this.ParseChannels(this.ReadFile(path));
+				if (channels.Count<string>() > 0)
 				{
-					this.DeleteFile(text);
-					foreach (string channel in array)
+					this.DeleteFile(path);
+					foreach (string channel in channels)
 					{
 						Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == channel);
 						this.ReportMessage(workstation == null ? string.Format("{0} : پیدا نشد.", channel) : string.Format("{0} : {1}", channel, workstation.WorkstationStatus));
@@ -125,20 +125,20 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void ProcessPluAllFile(object a)
+		private void ProcessPluAllFile(object state)
 		{
 			try
 			{
-				string text = a.ToString();
-				string text2 = this.ReadFile(text);
-				string[] array = this.ParseChannels(text2);
-				if (array.Count<string>() > 0)
+				string path = state.ToString();
+				string content = this.ReadFile(path);
+				string[] channels = this.ParseChannels(content);
+				if (channels.Count<string>() > 0)
 				{
-					netPLU[] array2 = this.ParsePlus(text2);
-					this.DeleteFile(text);
-					if (array2.Count<netPLU>() > 0)
+					netPLU[] plus = this.ParsePlus(content);
+					this.DeleteFile(path);
+					if (plus.Count<netPLU>() > 0)
 					{
-						this.SendPluAll(array, array2);
+						this.SendPluAll(channels, plus);
 					}
 				}
 			}
@@ -153,20 +153,20 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void ProcessPluSingleFile(object a)
+		private void ProcessPluSingleFile(object state)
 		{
 			try
 			{
-				string text = a.ToString();
-				string text2 = this.ReadFile(text);
-				string[] array = this.ParseChannels(text2);
-				if (array.Count<string>() > 0)
+				string path = state.ToString();
+				string content = this.ReadFile(path);
+				string[] channels = this.ParseChannels(content);
+				if (channels.Count<string>() > 0)
 				{
-					netPLU[] array2 = this.ParsePlus(text2);
-					this.DeleteFile(text);
-					if (array2.Count<netPLU>() > 0)
+					netPLU[] plus = this.ParsePlus(content);
+					this.DeleteFile(path);
+					if (plus.Count<netPLU>() > 0)
 					{
-						this.SendPluSingle(array, array2);
+						this.SendPluSingle(channels, plus);
 					}
 				}
 			}
@@ -179,20 +179,20 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void SendPluAll(string[] a, netPLU[] b)
+		private void SendPluAll(string[] channels, netPLU[] plus)
 		{
-			int num = 0;
+			int count = 0;
 			try
 			{
-				foreach (string text in a)
+				foreach (string channel in channels)
 				{
-					bool flag = false;
+					bool wasReading = false;
 					// Channels are matched to workstations by exact IPAddress string. Each line is
 					// trimmed, but no other normalisation is done.
-					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == channel);
 					if (workstation == null)
 					{
-						this.ReportMessage(string.Format("{0} : پیدا نشد.", text));
+						this.ReportMessage(string.Format("{0} : پیدا نشد.", channel));
 					}
 					else
 					{
@@ -201,14 +201,14 @@ namespace WorkstationFileSync
 						// resumes all the same and the remaining channels are still processed.
 						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
-							flag = true;
+							wasReading = true;
 							workstation.StopReadingInvoice();
 						}
 						try
 						{
 							// The out count is overwritten for each workstation, and only the last
 							// value remains.
-							CommandResult result = workstation.SendPLUAll(b.ToList<netPLU>(), out num);
+							CommandResult result = workstation.SendPLUAll(plus.ToList<netPLU>(), out count);
 							if (result != CommandResult.OK)
 							{
 								if (result == CommandResult.ExceptionError)
@@ -222,7 +222,7 @@ namespace WorkstationFileSync
 							}
 							else
 							{
-								this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
+								this.ReportMessage(string.Format("{0} : {1}", channel, result.ToString()));
 							}
 						}
 						catch (Exception ex)
@@ -231,7 +231,7 @@ namespace WorkstationFileSync
 						}
 						finally
 						{
-							if (flag)
+							if (wasReading)
 							{
 								workstation.StartReadingInvoice();
 							}
@@ -245,30 +245,30 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void SendPluSingle(string[] a, netPLU[] b)
+		private void SendPluSingle(string[] channels, netPLU[] plus)
 		{
 			try
 			{
-				foreach (string text in a)
+				foreach (string channel in channels)
 				{
-					bool flag = false;
-					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
+					bool wasReading = false;
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == channel);
 					if (workstation == null)
 					{
-						this.ReportMessage(string.Format("{0} : پیدا نشد.", text));
+						this.ReportMessage(string.Format("{0} : پیدا نشد.", channel));
 					}
 					else
 					{
 						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
-							flag = true;
+							wasReading = true;
 							workstation.StopReadingInvoice();
 						}
 						try
 						{
-							foreach (netPLU netPLU in b)
+							foreach (netPLU plu in plus)
 							{
-								CommandResult result = workstation.SendPLUSingle(netPLU);
+								CommandResult result = workstation.SendPLUSingle(plu);
 								if (result != CommandResult.OK)
 								{
 									if (result == CommandResult.ExceptionError)
@@ -282,7 +282,7 @@ namespace WorkstationFileSync
 								}
 								else
 								{
-									this.ReportMessage(string.Format("{0} : {1} : {2}", netPLU.memory, text, result.ToString()));
+									this.ReportMessage(string.Format("{0} : {1} : {2}", plu.memory, channel, result.ToString()));
 								}
 							}
 						}
@@ -292,7 +292,7 @@ namespace WorkstationFileSync
 						}
 						finally
 						{
-							if (flag)
+							if (wasReading)
 							{
 								workstation.StartReadingInvoice();
 							}
@@ -306,26 +306,26 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void SendUserList(string[] a, netUser[] b)
+		private void SendUserList(string[] channels, netUser[] users)
 		{
 			try
 			{
-				foreach (string text in a)
+				foreach (string channel in channels)
 				{
-					bool flag = false;
+					bool wasReading = false;
 					// Unknown IPs are skipped here without a message, unlike the PLU senders.
-					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == text);
+					Workstation workstation = WorkstationController.Workstations.Find((Workstation e) => e.IPAddress == channel);
 					if (workstation != null)
 					{
 						if (workstation.WorkstationStatus == WorkstationStatus.ReadingInvoices)
 						{
-							flag = true;
+							wasReading = true;
 							workstation.StopReadingInvoice();
 						}
 						try
 						{
-							CommandResult result = workstation.SendUserList(b.ToList<netUser>());
-							this.ReportMessage(string.Format("{0} : {1}", text, result.ToString()));
+							CommandResult result = workstation.SendUserList(users.ToList<netUser>());
+							this.ReportMessage(string.Format("{0} : {1}", channel, result.ToString()));
 						}
 						catch (Exception ex)
 						{
@@ -333,7 +333,7 @@ namespace WorkstationFileSync
 						}
 						finally
 						{
-							if (flag)
+							if (wasReading)
 							{
 								workstation.StartReadingInvoice();
 							}
@@ -347,11 +347,11 @@ namespace WorkstationFileSync
 			}
 		}
 
-		private void ReportMessage(string a)
+		private void ReportMessage(string message)
 		{
 			if (this.MessageReceived != null)
 			{
-				this.MessageReceived(a);
+				this.MessageReceived(message);
 			}
 		}
 
@@ -360,26 +360,26 @@ namespace WorkstationFileSync
 		/// trimming. Lines before the start marker are ignored. Without an end marker, reading
 		/// continues to the end of the file, so a trailing blank line would reach ParseUser.
 		/// </summary>
-		private netUser[] ParseUsers(string a)
+		private netUser[] ParseUsers(string content)
 		{
-			bool flag = false;
+			bool inSection = false;
 			List<netUser> list = new List<netUser>();
-			string[] array = a.Split(new char[] { '\n' });
-			for (int i = 0; i < array.Count<string>(); i++)
+			string[] lines = content.Split(new char[] { '\n' });
+			for (int i = 0; i < lines.Count<string>(); i++)
 			{
-				if (array[i].ToUpper().Trim() == "USERS")
+				if (lines[i].ToUpper().Trim() == "USERS")
 				{
-					flag = true;
+					inSection = true;
 				}
 				else
 				{
-					if (array[i].ToUpper().Trim() == "ENDUSERS")
+					if (lines[i].ToUpper().Trim() == "ENDUSERS")
 					{
 						break;
 					}
-					if (flag)
+					if (inSection)
 					{
-						list.Add(this.ParseUser(array[i].Trim()));
+						list.Add(this.ParseUser(lines[i].Trim()));
 					}
 				}
 			}
@@ -389,26 +389,26 @@ namespace WorkstationFileSync
 		/// <summary>
 		/// This uses the same section rules as ParseUsers, with "PLU"/"ENDPLU" as the markers.
 		/// </summary>
-		private netPLU[] ParsePlus(string a)
+		private netPLU[] ParsePlus(string content)
 		{
-			bool flag = false;
+			bool inSection = false;
 			List<netPLU> list = new List<netPLU>();
-			string[] array = a.Split(new char[] { '\n' });
-			for (int i = 0; i < array.Count<string>(); i++)
+			string[] lines = content.Split(new char[] { '\n' });
+			for (int i = 0; i < lines.Count<string>(); i++)
 			{
-				if (array[i].ToUpper().Trim() == "PLU")
+				if (lines[i].ToUpper().Trim() == "PLU")
 				{
-					flag = true;
+					inSection = true;
 				}
 				else
 				{
-					if (array[i].ToUpper().Trim() == "ENDPLU")
+					if (lines[i].ToUpper().Trim() == "ENDPLU")
 					{
 						break;
 					}
-					if (flag)
+					if (inSection)
 					{
-						list.Add(this.ParsePlu(array[i].Trim()));
+						list.Add(this.ParsePlu(lines[i].Trim()));
 					}
 				}
 			}
@@ -421,84 +421,84 @@ namespace WorkstationFileSync
 		/// barcodes therefore cannot contain commas. For example,
 		/// "1,10,Tea,123,5000,4000,9,20,1,y,K" gives price 5000, change_price true, and unit 'K'.
 		/// </summary>
-		private netPLU ParsePlu(string a)
+		private netPLU ParsePlu(string line)
 		{
-			netPLU netPLU = new netPLU();
-			string[] array = a.Split(new char[] { ',' });
-			netPLU.memory = Convert.ToInt32(array[0]);
-			netPLU.prod_id = Convert.ToInt32(array[1]);
-			netPLU.name = array[2];
-			netPLU.barcode = array[3];
-			netPLU.price = Convert.ToInt32(array[4]);
-			netPLU.purchase_price = Convert.ToInt32(array[5]);
-			netPLU.tax = Convert.ToByte(array[6]);
-			netPLU.stock = Convert.ToInt32(array[7]);
-			netPLU.point_order = Convert.ToInt32(array[8]);
-			netPLU.change_price = (array[9].ToUpper() == "Y");
+			netPLU plu = new netPLU();
+			string[] fields = line.Split(new char[] { ',' });
+			plu.memory = Convert.ToInt32(fields[0]);
+			plu.prod_id = Convert.ToInt32(fields[1]);
+			plu.name = fields[2];
+			plu.barcode = fields[3];
+			plu.price = Convert.ToInt32(fields[4]);
+			plu.purchase_price = Convert.ToInt32(fields[5]);
+			plu.tax = Convert.ToByte(fields[6]);
+			plu.stock = Convert.ToInt32(fields[7]);
+			plu.point_order = Convert.ToInt32(fields[8]);
+			plu.change_price = (fields[9].ToUpper() == "Y");
 			// Only the first character of field 11 is kept, truncated to a byte. An empty field
 			// throws.
-			netPLU.unit = (byte)array[10][0];
-			netPLU.attrib = 78;
-			return netPLU;
+			plu.unit = (byte)fields[10][0];
+			plu.attrib = 78;
+			return plu;
 		}
 
-		private netUser ParseUser(string a)
+		private netUser ParseUser(string line)
 		{
-			netUser netUser = new netUser();
-			string[] array = a.Split(new char[] { ',' });
-			netUser.UserName = array[0];
-			netUser.Password = array[1];
+			netUser user = new netUser();
+			string[] fields = line.Split(new char[] { ',' });
+			user.UserName = fields[0];
+			user.Password = fields[1];
 			// Role is admin only for "A", compared case-insensitively. Any other value gives a
 			// normal user.
-			if (array[2].ToUpper().Equals("A"))
+			if (fields[2].ToUpper().Equals("A"))
 			{
-				netUser.Role = ConstDefines.UserRole.AdminUser;
+				user.Role = ConstDefines.UserRole.AdminUser;
 			}
 			else
 			{
-				netUser.Role = ConstDefines.UserRole.NormalUser;
+				user.Role = ConstDefines.UserRole.NormalUser;
 			}
-			return netUser;
+			return user;
 		}
 
 		/// <summary>
 		/// Channel lines lie between "CHANNEL" and "ENDCHANNEL". Each line is an IP address.
 		/// </summary>
-		private string[] ParseChannels(string a)
+		private string[] ParseChannels(string content)
 		{
-			bool flag = false;
+			bool inSection = false;
 			List<string> list = new List<string>();
-			string[] array = a.Split(new char[] { '\n' });
-			for (int i = 0; i < array.Count<string>(); i++)
+			string[] lines = content.Split(new char[] { '\n' });
+			for (int i = 0; i < lines.Count<string>(); i++)
 			{
-				if (array[i].ToUpper().Trim() == "CHANNEL")
+				if (lines[i].ToUpper().Trim() == "CHANNEL")
 				{
-					flag = true;
+					inSection = true;
 				}
 				else
 				{
-					if (array[i].ToUpper().Trim() == "ENDCHANNEL")
+					if (lines[i].ToUpper().Trim() == "ENDCHANNEL")
 					{
 						break;
 					}
-					if (flag)
+					if (inSection)
 					{
-						list.Add(array[i].Trim());
+						list.Add(lines[i].Trim());
 					}
 				}
 			}
 			return list.ToArray();
 		}
 
-		private bool DeleteFile(string a)
+		private bool DeleteFile(string path)
 		{
 			// Deletion is retried every 100 ms while the file is locked. It returns false only if
 			// the file is already gone.
-			while (File.Exists(a))
+			while (File.Exists(path))
 			{
 				try
 				{
-					File.Delete(a);
+					File.Delete(path);
 					return true;
 				}
 				catch (IOException)
@@ -509,19 +509,19 @@ namespace WorkstationFileSync
 			return false;
 		}
 
-		private string ReadFile(string a)
+		private string ReadFile(string path)
 		{
 			string result = string.Empty;
 			// A read that fails with IOException, for example while the writer still holds the
 			// file, is retried at once with no delay. The loop ends when the read succeeds or the
 			// file disappears. If the file disappears, an empty string is returned.
-			while (File.Exists(a))
+			while (File.Exists(path))
 			{
 				try
 				{
 					// Files are read with Windows code page 1256. Files saved in another encoding
 					// will have their non-ASCII names garbled.
-					result = File.ReadAllText(a, Encoding.GetEncoding(1256));
+					result = File.ReadAllText(path, Encoding.GetEncoding(1256));
 				}
 				catch (IOException)
 				{
