@@ -25,9 +25,9 @@ namespace BrivoRia
         private readonly WorkstationController _workstationManager;
         private readonly RequestDispatcher _requestDispatcher;
         private System.ComponentModel.IContainer components;
-        NotifyIcon sysTryIcon = new NotifyIcon();
+        NotifyIcon sysTrayIcon = new NotifyIcon();
         System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer();
-        PersianCalendar pc = new PersianCalendar();
+        PersianCalendar persianCalendar = new PersianCalendar();
         // The watcher lowercases the paths of new files, so on Linux its folder needs a lowercase path.
         FileDropWatcher fileDropWatcher = new FileDropWatcher(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "brivoria-drop"));
         public Form1()
@@ -92,11 +92,11 @@ namespace BrivoRia
             lbLog.MouseDown += new MouseEventHandler(lbLog_MouseDown);
             lbLog.SelectionMode = SelectionMode.One;
 
-            sysTryIcon.Icon = this.Icon;
-            sysTryIcon.Visible = true;
-            sysTryIcon.Click += new EventHandler(SysTryIcon_Click);
-            sysTryIcon.Text = this.Text + " - " + Application.ProductVersion;
-            sysTryIcon.Visible = true;
+            sysTrayIcon.Icon = this.Icon;
+            sysTrayIcon.Visible = true;
+            sysTrayIcon.Click += new EventHandler(SysTrayIcon_Click);
+            sysTrayIcon.Text = this.Text + " - " + Application.ProductVersion;
+            sysTrayIcon.Visible = true;
 
             UpdateConnectionString();
             // Runs RefreshUsbImage off the UI thread so the initial USB check does not block
@@ -106,14 +106,14 @@ namespace BrivoRia
             BringToFront();
         }
 
-        void OnInvoiceReceived(Selvaren.Net.Workstation ws, netReceiptHeader header, IList<netReceiptDetail> details, int cashReminder)
+        void OnInvoiceReceived(Selvaren.Net.Workstation ws, netReceiptHeader header, IList<netReceiptDetail> details, int lastReceiptNo)
         {
             // The invoice is logged only while chkDoSync is checked, which is its designer
             // default. When unchecked, the invoice gets no handling here.
             if (chkDoSync.Checked)
             {
-                string o = string.Format("پردازش فاکتور نیازمند اصلاح {0}-{1}", header.Receipt_no, header.Serial_no);
-                Selvaren.Service.Common.GLog.Log(ws.IPAddress, o);
+                string message = string.Format("پردازش فاکتور نیازمند اصلاح {0}-{1}", header.Receipt_no, header.Serial_no);
+                Selvaren.Service.Common.GLog.Log(ws.IPAddress, message);
             }
         }
 
@@ -122,11 +122,11 @@ namespace BrivoRia
             // Builds the date as year/month/day in the Persian calendar without zero padding, e.g.
             // 1402/7/5. DateTime.Now is read three times, so a call exactly at midnight could mix
             // two days.
-            string date = string.Format("{0}/{1}/{2}", pc.GetYear(DateTime.Now), pc.GetMonth(DateTime.Now), pc.GetDayOfMonth(DateTime.Now));
+            string date = string.Format("{0}/{1}/{2}", persianCalendar.GetYear(DateTime.Now), persianCalendar.GetMonth(DateTime.Now), persianCalendar.GetDayOfMonth(DateTime.Now));
             // The label is rewritten only when the date text differs.
-            if (LblLastRecordFigureClick.Text != date)
+            if (lblDate.Text != date)
             {
-                LblLastRecordFigureClick.Text = date;
+                lblDate.Text = date;
             }
         }
 
@@ -140,14 +140,14 @@ namespace BrivoRia
             }
         }
 
-        void SysTryIcon_Click(object sender, EventArgs e)
+        void SysTrayIcon_Click(object sender, EventArgs e)
         {
             WindowState = FormWindowState.Normal;
             ShowInTaskbar = true;
             this.Show();
             this.BringToFront();
         }
-        void ShowFromTryRoutine()
+        void ShowFromTrayRoutine()
         {
             WindowState = FormWindowState.Normal;
             ShowInTaskbar = true;
@@ -181,7 +181,7 @@ namespace BrivoRia
             fileDropWatcher.StopWatching();
             fileDropWatcher.Dispose();
             // Disposing the tray icon takes it out of the tray.
-            sysTryIcon.Dispose();
+            sysTrayIcon.Dispose();
             base.OnFormClosing(e);
         }
         }
@@ -245,8 +245,8 @@ namespace BrivoRia
         private void miExit_Click(object sender, EventArgs e){    Application.Exit();}
         private void Ping_Click(object sender, EventArgs e)
         {
-            string errorMsg = null, cmd = null;
-            int pfCode = 0;
+            string activeUserName = null, activeUserRole = null;
+            int workstationNo = 0;
 
             IList<Selvaren.Net.Workstation> workstations = _workstationManager.GetCheckedWorkstations();
             // A null list means nothing to act on, and the click does nothing. An empty list also
@@ -255,13 +255,13 @@ namespace BrivoRia
 
             foreach (Selvaren.Net.Workstation ws in workstations)
             {
-                // pfCode, errorMsg and cmd are shared across iterations, so a workstation that
-                // does not set them may log the previous workstation's values.
-                CommandResult result = ws.SendPing(out pfCode, out errorMsg, out cmd);
+                // workstationNo, activeUserName and activeUserRole are shared across iterations, so a
+                // workstation that does not set them may log the previous workstation's values.
+                CommandResult result = ws.SendPing(out workstationNo, out activeUserName, out activeUserRole);
                 if (result == CommandResult.OK)
                 {
                     Log(ws, string.Format("پاسخ پینگ از طرف ترازو {0} - کد {1} - عیب {2} - دستور {3}",
-                        ws.IPAddress, pfCode, errorMsg, cmd));
+                        ws.IPAddress, workstationNo, activeUserName, activeUserRole));
                 }
                 else
                 {
@@ -302,7 +302,7 @@ namespace BrivoRia
 
         private void miClear_Click(object sender, EventArgs e){    lbLog.Items.Clear();}
 
-        private void ToolStripMenuItem1_Click(object sender, EventArgs e){    frmSettings f = new frmSettings();    if (f.ShowDialog(this) == DialogResult.OK)    {        UpdateConnectionString();    }}
+        private void miSettings_Click(object sender, EventArgs e){    frmSettings f = new frmSettings();    if (f.ShowDialog(this) == DialogResult.OK)    {        UpdateConnectionString();    }}
         /// <summary>
         /// Reloads settings before rebuilding the connection string, so values saved by frmSettings
         /// take effect without a restart. Global.ConnectionString is replaced on every call.
@@ -349,12 +349,12 @@ namespace BrivoRia
             {
                 if (local.DriveType == System.IO.DriveType.Removable)
                 {
-                    LblScaleStatus.Visible = true;
+                    lblUsbStatus.Visible = true;
                     return;
                 }
             }
 
-            LblScaleStatus.Visible = false;
+            lblUsbStatus.Visible = false;
         }
 
         [DllImport("User32.dll")]
@@ -449,15 +449,15 @@ namespace BrivoRia
                 components = new System.ComponentModel.Container();
                 System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
                 this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+                this.miFile = new System.Windows.Forms.ToolStripMenuItem();
                 this.miSettings = new System.Windows.Forms.ToolStripMenuItem();
-                this.ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-                this.ToolStripMenuItem2 = new System.Windows.Forms.ToolStripSeparator();
+                this.miSeparator = new System.Windows.Forms.ToolStripSeparator();
                 this.miExit = new System.Windows.Forms.ToolStripMenuItem();
                 this.statusStrip1 = new System.Windows.Forms.StatusStrip();
                 this.lblAppVersion = new System.Windows.Forms.ToolStripStatusLabel();
                 this.lblServerStatus = new System.Windows.Forms.ToolStripStatusLabel();
-                this.LblLastRecordFigureClick = new System.Windows.Forms.ToolStripStatusLabel();
-                this.LblScaleStatus = new System.Windows.Forms.ToolStripStatusLabel();
+                this.lblDate = new System.Windows.Forms.ToolStripStatusLabel();
+                this.lblUsbStatus = new System.Windows.Forms.ToolStripStatusLabel();
                 this.lvWorkstations = new System.Windows.Forms.ListView();
                 this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
                 this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
@@ -478,7 +478,7 @@ namespace BrivoRia
                 this.menuStrip1.Font = new System.Drawing.Font("Yekan", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
                 this.menuStrip1.ImageScalingSize = new System.Drawing.Size(20, 20);
                 this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.miSettings});
+            this.miFile});
                 this.menuStrip1.Location = new System.Drawing.Point(0, 0);
                 this.menuStrip1.Name = "menuStrip1";
                 this.menuStrip1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
@@ -486,22 +486,22 @@ namespace BrivoRia
                 this.menuStrip1.TabIndex = 5;
                 this.menuStrip1.Text = "menuStrip1";
 
-                this.miSettings.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.ToolStripMenuItem1,
-            this.ToolStripMenuItem2,
+                this.miFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.miSettings,
+            this.miSeparator,
             this.miExit});
+                this.miFile.Name = "miFile";
+                this.miFile.Size = new System.Drawing.Size(47, 24);
+                this.miFile.Text = "فایل";
+
+                this.miSettings.Image = global::BrivoRia.Properties.Resources.icons8_setting_301;
                 this.miSettings.Name = "miSettings";
-                this.miSettings.Size = new System.Drawing.Size(47, 24);
-                this.miSettings.Text = "فایل";
+                this.miSettings.Size = new System.Drawing.Size(224, 26);
+                this.miSettings.Text = "تنظیمات نرم افزار";
+                this.miSettings.Click += new System.EventHandler(this.miSettings_Click);
 
-                this.ToolStripMenuItem1.Image = global::BrivoRia.Properties.Resources.icons8_setting_301;
-                this.ToolStripMenuItem1.Name = "ToolStripMenuItem1";
-                this.ToolStripMenuItem1.Size = new System.Drawing.Size(224, 26);
-                this.ToolStripMenuItem1.Text = "تنظیمات نرم افزار";
-                this.ToolStripMenuItem1.Click += new System.EventHandler(this.ToolStripMenuItem1_Click);
-
-                this.ToolStripMenuItem2.Name = "ToolStripMenuItem2";
-                this.ToolStripMenuItem2.Size = new System.Drawing.Size(221, 6);
+                this.miSeparator.Name = "miSeparator";
+                this.miSeparator.Size = new System.Drawing.Size(221, 6);
 
                 this.miExit.Image = global::BrivoRia.Properties.Resources.icons8_shutdown_30;
                 this.miExit.Name = "miExit";
@@ -513,8 +513,8 @@ namespace BrivoRia
                 this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.lblAppVersion,
             this.lblServerStatus,
-            this.LblLastRecordFigureClick,
-            this.LblScaleStatus});
+            this.lblDate,
+            this.lblUsbStatus});
                 this.statusStrip1.Location = new System.Drawing.Point(0, 406);
                 this.statusStrip1.Name = "statusStrip1";
                 this.statusStrip1.Size = new System.Drawing.Size(666, 32);
@@ -533,15 +533,15 @@ namespace BrivoRia
                 this.lblServerStatus.Spring = true;
 
 
-                this.LblLastRecordFigureClick.Font = new System.Drawing.Font("Yekan", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-                this.LblLastRecordFigureClick.ForeColor = System.Drawing.Color.DimGray;
-                this.LblLastRecordFigureClick.Name = "LblLastRecordFigureClick";
-                this.LblLastRecordFigureClick.Padding = new System.Windows.Forms.Padding(3);
-                this.LblLastRecordFigureClick.Size = new System.Drawing.Size(6, 26);
+                this.lblDate.Font = new System.Drawing.Font("Yekan", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                this.lblDate.ForeColor = System.Drawing.Color.DimGray;
+                this.lblDate.Name = "lblDate";
+                this.lblDate.Padding = new System.Windows.Forms.Padding(3);
+                this.lblDate.Size = new System.Drawing.Size(6, 26);
 
-                this.LblScaleStatus.Image = global::BrivoRia.Properties.Resources.icons8_usb_30;
-                this.LblScaleStatus.Name = "LblScaleStatus";
-                this.LblScaleStatus.Size = new System.Drawing.Size(20, 26);
+                this.lblUsbStatus.Image = global::BrivoRia.Properties.Resources.icons8_usb_30;
+                this.lblUsbStatus.Name = "lblUsbStatus";
+                this.lblUsbStatus.Size = new System.Drawing.Size(20, 26);
 
 
                 this.lvWorkstations.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
@@ -677,9 +677,9 @@ namespace BrivoRia
 
 
         private System.Windows.Forms.MenuStrip menuStrip1;
+        private System.Windows.Forms.ToolStripMenuItem miFile;
         private System.Windows.Forms.ToolStripMenuItem miSettings;
-        private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItem1;
-        private System.Windows.Forms.ToolStripSeparator ToolStripMenuItem2;
+        private System.Windows.Forms.ToolStripSeparator miSeparator;
         private System.Windows.Forms.ToolStripMenuItem miExit;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ListView lvWorkstations;
@@ -691,8 +691,8 @@ namespace BrivoRia
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
         private System.Windows.Forms.ToolStripMenuItem miClear;
         private System.Windows.Forms.ToolStripStatusLabel lblServerStatus;
-        private System.Windows.Forms.ToolStripStatusLabel LblLastRecordFigureClick;
-        private System.Windows.Forms.ToolStripStatusLabel LblScaleStatus;
+        private System.Windows.Forms.ToolStripStatusLabel lblDate;
+        private System.Windows.Forms.ToolStripStatusLabel lblUsbStatus;
         private System.Windows.Forms.CheckBox chkDoSync;
         private System.Windows.Forms.Button btnAddScale;
         private System.Windows.Forms.Button btnDeleteScale;
