@@ -2,6 +2,7 @@ using Selvaren.Model;
 using Selvaren.Net;
 using Selvaren.Service.Common;
 using BrivoRia.DB.Data;
+using BrivoRia.Data;
 using BrivoRia.DB.EF;
 using RequestType = BrivoRia.DB.Data.RequestType;
 using BrivoRia.DB.Repositories;
@@ -167,10 +168,10 @@ namespace RequestDispatch
                                     // 1.
                                     GLog.Log(node.IPAddress, string.Format(StringTable.Get(~1707036152 ^ -1707038709), (counter += 1)));
                                     result = node.SendPLUSingle(ToNetPlu(item));
-                                    // Sending stops at the first nonzero result, which then
+                                    // Sending stops at the first result other than OK, which then
                                     // becomes the result of the whole request. Items before it
                                     // have already been sent.
-                                    if (result != 0) break;
+                                    if (result != CommandResult.OK) break;
                                     // Waits between single items, and after the last item as well.
                                     Thread.Sleep(SettingsStore.DelayBetweenCommands);
                                 }
@@ -187,10 +188,10 @@ namespace RequestDispatch
                 }
             }
 
-            // A request is marked Completed only when the result equals 0, and Error for any other
+            // A request is marked Completed only when the result is OK, and Error for any other
             // value except None. The early returns above for a missing setting row and a duplicate
             // or invalid product mark Error themselves and skip the delay below.
-            if (result is 0)
+            if (result == CommandResult.OK)
             {
                 workstationRequestRepository.UpdateStatus(request.WorkstationId, request.RequestId, StatusType.Completed);
             }
@@ -275,15 +276,14 @@ namespace RequestDispatch
             x = x.Trim();
             if (x.Equals(StringTable.Get(1986366993 ^ 1986364099), StringComparison.CurrentCultureIgnoreCase))
             {
-                return 81;
+                return (byte)Unit.QUANTITY;
             }
             if (x.Equals(StringTable.Get(779031109 ^ 779034249), StringComparison.CurrentCultureIgnoreCase))
             {
-                return 87;
+                return (byte)Unit.WEIGHT;
             }
-            // Any unit that matches neither name, including an empty one after trimming, gets code
-            // 65.
-            return 65;
+            // Any unit that matches neither name, including an empty one after trimming, gets AUTO.
+            return (byte)Unit.AUTO;
         }
         /// <summary>
         /// Go to read the last opened invoice after passing the required time limit
@@ -314,24 +314,24 @@ namespace RequestDispatch
                 lastInvoiceReadTime = DateTime.Now;
         }
         #endregion
-        #region الف) تعریف اجرای عملیات تخریب
+        #region تعریف اجرای عملیات تخریب
         private bool isRunning, isSending;
         private List<Workstation> workstations;
         private readonly Thread workerThread;
         public DateTime lastInvoiceReadTime;
         #endregion
-        #region خ) تعریف رویداد ها
+        #region تعریف رویداد ها
         private static object syncRoot = new object();
         public static object SyncRoot => syncRoot;
         #endregion
-        #region چ)خواص مورد نیاز
+        #region خواص مورد نیاز
         public List<Workstation> Workstations
         {
             get => workstations;
             set => workstations = value;
         }
         #endregion
-        #region ز) اعلان متغییر های لازم
+        #region اعلان متغییر های لازم
         private WorkstationController invoiceReader;
         public WorkstationController InvoiceReader
         {
@@ -339,7 +339,7 @@ namespace RequestDispatch
             internal set => invoiceReader = value;
         }
         #endregion
-        #region ب)حلقه بروزرسانی
+        #region حلقه بروزرسانی
         /// <summary>
         /// This is async void and every exception is logged, not thrown. RunLoop does not await it,
         /// so the loop's sleeps only pace calls and do not wait for an awaited reader call to finish.
@@ -351,7 +351,7 @@ namespace RequestDispatch
                 using (new BrivoRiaEntities())
                 {
                     // Unpublished requests at the start of the service
-                    var list = workstationRequestRepository.GetAll(x => x.RequestStatusId == 2) as IEnumerable<WorkstationRequest>;
+                    var list = workstationRequestRepository.GetAll(x => x.RequestStatusId == (int)StatusType.Ready) as IEnumerable<WorkstationRequest>;
                     // Force to read last invoice
                     if (list is null || list.Count() == 0)
                     {
@@ -383,7 +383,7 @@ namespace RequestDispatch
             }
         }
         #endregion
-        #region پ) سازنده کلاس 
+        #region سازنده کلاس 
         public RequestDispatcher()
         {
             workerThread = new Thread(RunLoop);
@@ -394,7 +394,7 @@ namespace RequestDispatch
             requestRepository = new RequestRepository();
         }
         #endregion
-        #region ج) اجرای عملیات بدو کلاس
+        #region اجرای عملیات بدو کلاس
         /// <summary>
         /// Uses after WorkstationConnect
         /// </summary>
@@ -412,7 +412,7 @@ namespace RequestDispatch
             }
         }
         #endregion
-        #region د) تخریب کردن
+        #region تخریب کردن
         public void Dispose()
         {
             if (isRunning is true)
