@@ -44,7 +44,7 @@ namespace ProductImport
                     // Every imported product gets attribute 'N' whatever the file says.
                     product.attrib = (byte)'N';
                     // Compared after lower-casing, so the match ignores case.
-                    product.change_price = columns[9].ToLower().Equals(StringTable.Get(687520885 ^ 687517877)) ? true : false;
+                    product.change_price = columns[9].ToLower().Equals(StringTable.Get(687520885 ^ 687517877));
                     // The unit column is matched case-sensitively; any value other than the two
                     // recognized ones becomes 'A'.
                     if (columns[10] == StringTable.Get(1079360118 ^ 1079359162))

@@ -28,7 +28,7 @@ namespace BrivoRia.Forms
 			InitializeComponent();
 		}
 
-		private void frmWorkstation_Load(object sender, EventArgs e)
+		private void frmScaleInfo_Load(object sender, EventArgs e)
 		{
             // Hooked in Load, so the designer defaults never fire these handlers before the form
             // shows.
@@ -39,10 +39,10 @@ namespace BrivoRia.Forms
 
 		private void txtPort_TextChanged(object sender, EventArgs e)
 		{
-			Enability();
+			UpdateOkButton();
 		}
 
-		private void Enability()
+		private void UpdateOkButton()
 		{
 			// OK enables only for a valid address and a port above 10; port "0" from the designer
 			// keeps it disabled at start.
@@ -55,7 +55,7 @@ namespace BrivoRia.Forms
 
         private void txtIp_TextChanged(object sender, EventArgs e)
 		{
-			Enability();
+			UpdateOkButton();
 		}
 
 		private void btnOk_Click(object sender, EventArgs e)
@@ -225,7 +225,7 @@ namespace BrivoRia.Forms
 			Name = "frmScaleInfo";
 			StartPosition = FormStartPosition.CenterParent;
 			Text = "Terazi Bilgisi";
-			Load += new EventHandler(frmWorkstation_Load);
+			Load += new EventHandler(frmScaleInfo_Load);
 			panel1.ResumeLayout(false);
 			ResumeLayout(false);
 			PerformLayout();

@@ -269,9 +269,9 @@ namespace BrivoRia.Forms
         bool IsApplicationInStartup()
         {
             using RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-            string tmpval = key.GetValue("BrileVio", "").ToString();
+            string value = key.GetValue("BrileVio", "").ToString();
             // A missing value reads back as the empty default, so empty means "not in startup".
-            return tmpval != string.Empty;
+            return value != string.Empty;
         }
 
         void AddApplicationToStartup()
