@@ -41,7 +41,7 @@ namespace BrivoRia.Tests
                 Find<TextBox>(form, "txtDBName").Text = "Settings";
                 Find<TextBox>(form, "txtDBUsername").Text = "brivo";
                 Find<TextBox>(form, "txtDBPassword").Text = "brivo";
-                Find<TextBox>(form, "txtNumberOfReadings").Text = "7";
+                Find<TextBox>(form, "txtReadingDelay").Text = "7";
                 Find<TextBox>(form, "txtCommandDelay").Text = "250";
                 Find<CheckBox>(form, "chkAutorun").Checked = true;
 
@@ -90,7 +90,7 @@ namespace BrivoRia.Tests
             using (var form = OpenSettings())
             {
                 var save = Find<Button>(form, "btnSaveSettings");
-                var delay = Find<TextBox>(form, "txtNumberOfReadings");
+                var delay = Find<TextBox>(form, "txtReadingDelay");
                 Find<CheckBox>(form, "chkIsConnectionString").Checked = false;
                 Find<TextBox>(form, "txtDBServer").Text = "s";
                 Find<TextBox>(form, "txtDBName").Text = "d";

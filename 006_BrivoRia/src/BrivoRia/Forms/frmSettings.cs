@@ -31,9 +31,9 @@ namespace BrivoRia.Forms
         private System.Windows.Forms.Label lblDBName;
         private System.Windows.Forms.TextBox txtDBServer;
         private System.Windows.Forms.GroupBox grpGeneral;
-        private System.Windows.Forms.TextBox txtNumberOfReadings;
-        private System.Windows.Forms.Label lblNumberOfReadings;
-        private System.Windows.Forms.Label lblNumberOfReadingsHint;
+        private System.Windows.Forms.TextBox txtReadingDelay;
+        private System.Windows.Forms.Label lblReadingDelay;
+        private System.Windows.Forms.Label lblReadingDelayHint;
         private System.Windows.Forms.Button btnTestConnection;
         private System.Windows.Forms.Label lblCommandDelayHint;
         private System.Windows.Forms.TextBox txtCommandDelay;
@@ -49,7 +49,7 @@ namespace BrivoRia.Forms
         {
             // Hook the handlers before loading the stored values, so loading them also runs the
             // Save-button validation once.
-            txtNumberOfReadings.TextChanged += txtDatabaseDetails_TextChanged;
+            txtReadingDelay.TextChanged += txtDatabaseDetails_TextChanged;
             txtDBName.TextChanged += txtDatabaseDetails_TextChanged;
             txtDBServer.TextChanged += txtDatabaseDetails_TextChanged;
             txtDBUsername.TextChanged += txtDatabaseDetails_TextChanged;
@@ -79,7 +79,7 @@ namespace BrivoRia.Forms
                 CreateConnectionString();
             }
 
-            txtNumberOfReadings.Text = SettingsStore.ReadingInvoiceDelay.ToString();
+            txtReadingDelay.Text = SettingsStore.ReadingInvoiceDelay.ToString();
             txtCommandDelay.Text = SettingsStore.DelayBetweenCommands.ToString();
 
             // The designer starts this box checked. Setting it to false fires CheckedChanged, but
@@ -183,7 +183,7 @@ namespace BrivoRia.Forms
             {
                 // A non-numeric or empty value, here or in the command delay, disables Save. It
                 // returns early because there is no number to range-check.
-                if (!int.TryParse(txtNumberOfReadings.Text, out int value) || !short.TryParse(txtCommandDelay.Text, out _))
+                if (!int.TryParse(txtReadingDelay.Text, out int value) || !short.TryParse(txtCommandDelay.Text, out _))
                 {
                     btnSaveSettings.Enabled = false;
                     return;
@@ -226,7 +226,7 @@ namespace BrivoRia.Forms
             }
 
             SettingsStore.IsDirectConnectionString = this.IsConnectionStringType;
-            SettingsStore.ReadingInvoiceDelay = Convert.ToInt16(txtNumberOfReadings.Text);
+            SettingsStore.ReadingInvoiceDelay = Convert.ToInt16(txtReadingDelay.Text);
             SettingsStore.DelayBetweenCommands = Convert.ToInt16(txtCommandDelay.Text);
 
             SettingsStore.SaveSettings();
@@ -395,9 +395,9 @@ namespace BrivoRia.Forms
             this.lblCommandDelayHint = new System.Windows.Forms.Label();
             this.txtCommandDelay = new System.Windows.Forms.TextBox();
             this.lblCommandDelay = new System.Windows.Forms.Label();
-            this.lblNumberOfReadingsHint = new System.Windows.Forms.Label();
-            this.txtNumberOfReadings = new System.Windows.Forms.TextBox();
-            this.lblNumberOfReadings = new System.Windows.Forms.Label();
+            this.lblReadingDelayHint = new System.Windows.Forms.Label();
+            this.txtReadingDelay = new System.Windows.Forms.TextBox();
+            this.lblReadingDelay = new System.Windows.Forms.Label();
             this.btnManageScales = new System.Windows.Forms.Button();
             this.btnTestConnection = new System.Windows.Forms.Button();
             this.btnSaveSettings = new System.Windows.Forms.Button();
@@ -583,9 +583,9 @@ namespace BrivoRia.Forms
             this.grpGeneral.Controls.Add(this.lblCommandDelayHint);
             this.grpGeneral.Controls.Add(this.txtCommandDelay);
             this.grpGeneral.Controls.Add(this.lblCommandDelay);
-            this.grpGeneral.Controls.Add(this.lblNumberOfReadingsHint);
-            this.grpGeneral.Controls.Add(this.txtNumberOfReadings);
-            this.grpGeneral.Controls.Add(this.lblNumberOfReadings);
+            this.grpGeneral.Controls.Add(this.lblReadingDelayHint);
+            this.grpGeneral.Controls.Add(this.txtReadingDelay);
+            this.grpGeneral.Controls.Add(this.lblReadingDelay);
             this.grpGeneral.Controls.Add(this.chkAutorun);
             this.grpGeneral.Location = new System.Drawing.Point(12, 235);
             this.grpGeneral.Name = "grpGeneral";
@@ -628,38 +628,38 @@ namespace BrivoRia.Forms
             this.lblCommandDelay.TabIndex = 25;
             this.lblCommandDelay.Text = "Delay between commands";
             // 
-            // lblNumberOfReadingsHint
+            // lblReadingDelayHint
             // 
-            this.lblNumberOfReadingsHint.AutoSize = true;
-            this.lblNumberOfReadingsHint.ForeColor = System.Drawing.Color.FromArgb(64, 64, 64);
-            this.lblNumberOfReadingsHint.Location = new System.Drawing.Point(31, 67);
-            this.lblNumberOfReadingsHint.Name = "lblNumberOfReadingsHint";
-            this.lblNumberOfReadingsHint.RightToLeft = System.Windows.Forms.RightToLeft.No;
-            this.lblNumberOfReadingsHint.Size = new System.Drawing.Size(63, 13);
-            this.lblNumberOfReadingsHint.TabIndex = 23;
-            this.lblNumberOfReadingsHint.Text = "Range: 5 - 60";
+            this.lblReadingDelayHint.AutoSize = true;
+            this.lblReadingDelayHint.ForeColor = System.Drawing.Color.FromArgb(64, 64, 64);
+            this.lblReadingDelayHint.Location = new System.Drawing.Point(31, 67);
+            this.lblReadingDelayHint.Name = "lblReadingDelayHint";
+            this.lblReadingDelayHint.RightToLeft = System.Windows.Forms.RightToLeft.No;
+            this.lblReadingDelayHint.Size = new System.Drawing.Size(63, 13);
+            this.lblReadingDelayHint.TabIndex = 23;
+            this.lblReadingDelayHint.Text = "Range: 5 - 60";
             // 
-            // txtNumberOfReadings
+            // txtReadingDelay
             // 
-            this.txtNumberOfReadings.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-            this.txtNumberOfReadings.Font = new System.Drawing.Font("Tahoma", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)178);
-            this.txtNumberOfReadings.ForeColor = System.Drawing.Color.Black;
-            this.txtNumberOfReadings.Location = new System.Drawing.Point(31, 40);
-            this.txtNumberOfReadings.Name = "txtNumberOfReadings";
-            this.txtNumberOfReadings.Size = new System.Drawing.Size(146, 21);
-            this.txtNumberOfReadings.TabIndex = 21;
+            this.txtReadingDelay.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.txtReadingDelay.Font = new System.Drawing.Font("Tahoma", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)178);
+            this.txtReadingDelay.ForeColor = System.Drawing.Color.Black;
+            this.txtReadingDelay.Location = new System.Drawing.Point(31, 40);
+            this.txtReadingDelay.Name = "txtReadingDelay";
+            this.txtReadingDelay.Size = new System.Drawing.Size(146, 21);
+            this.txtReadingDelay.TabIndex = 21;
             // 
-            // lblNumberOfReadings
+            // lblReadingDelay
             // 
-            this.lblNumberOfReadings.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-            this.lblNumberOfReadings.AutoSize = true;
-            this.lblNumberOfReadings.Font = new System.Drawing.Font("Tahoma", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)178);
-            this.lblNumberOfReadings.ForeColor = System.Drawing.Color.Black;
-            this.lblNumberOfReadings.Location = new System.Drawing.Point(183, 44);
-            this.lblNumberOfReadings.Name = "lblNumberOfReadings";
-            this.lblNumberOfReadings.Size = new System.Drawing.Size(92, 13);
-            this.lblNumberOfReadings.TabIndex = 22;
-            this.lblNumberOfReadings.Text = "Reading delay";
+            this.lblReadingDelay.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.lblReadingDelay.AutoSize = true;
+            this.lblReadingDelay.Font = new System.Drawing.Font("Tahoma", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)178);
+            this.lblReadingDelay.ForeColor = System.Drawing.Color.Black;
+            this.lblReadingDelay.Location = new System.Drawing.Point(183, 44);
+            this.lblReadingDelay.Name = "lblReadingDelay";
+            this.lblReadingDelay.Size = new System.Drawing.Size(92, 13);
+            this.lblReadingDelay.TabIndex = 22;
+            this.lblReadingDelay.Text = "Reading delay";
             // 
             // btnManageScales
             // 
